@@ -1,0 +1,137 @@
+using Caliburn.Micro.Xamarin.Forms;
+using Xamarin.Forms;
+using System;
+using Caliburn.Micro;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using System.Linq;
+namespace XForms.Core
+{
+    /// <summary>
+    /// App base that keeps the access token and install flag in application settings and chooses
+    /// how the root page is shown.
+    /// </summary>
+    public class MyFormsApp : FormsApplication
+    {
+        protected SimpleContainer Container;
+
+
+        protected virtual INavigationService NavSv
+        {
+            get
+            {
+                var navigationService = Container.GetInstance<INavigationService>();
+                // With no navigation service registered yet, wrap the root navigation page and
+                // register the adapter so later calls reuse it.
+                if (navigationService == null)
+                {
+                    navigationService = new NavigationPageAdapter(RootNavigationPage);
+                    Container.Instance(navigationService);
+                }
+                return navigationService;
+            }
+        }
+
+        public MyFormsApp(SimpleContainer container)
+        {
+            Container = container;
+        }
+
+        string token;
+        public virtual string Token
+        {
+            get
+            {
+
+                // Null or empty counts as unset, so an empty cached token makes each read go back
+                // to settings.
+                if (!string.IsNullOrEmpty(token))
+                    return token;
+                token = Application.Current.Get<string>("access_token");
+                return token;
+            }
+            set
+            {
+                token = value;
+                Application.Current.Set("access_token", value);
+            }
+        }
+
+
+        public virtual Boolean IsInstall
+        {
+            get
+            {
+                // A missing key reads as false, which marks a first start.
+                if (!Application.Current.Properties.ContainsKey("IsInstall"))
+                    return false;
+                return Application.Current.Get<Boolean>("IsInstall");
+            }
+            set
+            {
+                Application.Current.Set("IsInstall", value);
+            }
+        }
+
+        string _baseUrl = "http://192.168.43.42:17600";
+        public virtual string baseUrl
+        {
+            get
+            {
+                return _baseUrl;
+            }
+            set
+            {
+                _baseUrl = value;
+            }
+        }
+
+       
+        public virtual async Task ShowRootView<T>() where T : Xamarin.Forms.Page
+        {
+            try
+            {
+                // No navigation page exists yet on first start, so the page is displayed directly.
+                if (RootNavigationPage == null)
+                {
+                    DisplayRootView<T>();
+                }
+                else
+                {
+
+                    await NavSv.NavigateToViewAsync<T>();
+                    
+                    var nav = MainPage.Navigation;
+                    // The first entry is the bottom of the stack, so after navigating it is the
+                    // old page under the new one.
+                    var last_page = nav.NavigationStack.FirstOrDefault<Page>();
+                    // A bottom page already of type T is kept.
+                    if (last_page!=null&&!(last_page is T))
+                    {
+                        nav.RemovePage(last_page);
+                    }
+                }
+
+            }
+            catch (Exception ex)
+            {
+
+                throw ex;
+            }
+
+        }
+
+    }
+
+
+
+
+}
+
+namespace System
+{
+    public enum SettingCatlogs
+    {
+        Global
+    }
+}
