@@ -106,6 +106,23 @@ namespace System
         }
 
         public virtual ICommand ShowFilterCmd { get; set; }
+
+        // Caliburn.Micro 5 only has the async hooks; the view models override these two.
+        protected virtual void OnActivate() { }
+
+        protected virtual void OnDeactivate(bool close) { }
+
+        protected override async Task OnActivatedAsync(Threading.CancellationToken cancellationToken)
+        {
+            await base.OnActivatedAsync(cancellationToken);
+            OnActivate();
+        }
+
+        protected override async Task OnDeactivateAsync(bool close, Threading.CancellationToken cancellationToken)
+        {
+            OnDeactivate(close);
+            await base.OnDeactivateAsync(close, cancellationToken);
+        }
     }
 
     public class BaseVM<T> : BaseVM where T : new()

@@ -45,4 +45,52 @@ namespace System
 		}
 
 	}
+
+    public class PopupPageBaseVM : BaseVM
+    {
+        public PopupPageBaseVM()
+        {
+            // Both commands close this popup first.
+            GoCancelCmd = new Command(GoCancel);
+            GoOkCmd = new Command((Action)GoOk);
+        }
+
+        /// <summary>
+        /// 取消事件
+        /// </summary>
+        public ICommand GoCancelCmd { get; private set; }
+
+        /// <summary>
+        /// 确认命令
+        /// </summary>
+        public ICommand GoOkCmd { get; private set; }
+
+        #region 回调
+        /// <summary>
+        /// 弹出确认框回调
+        /// <para>每一个弹出框都有一个确认框，每个弹出框实现自己的确认框回调ok()</para>
+        /// </summary>
+        /// <returns></returns>
+        public virtual async Task OkCb()
+        {
+
+        }
+        #endregion
+
+        private void GoCancel()
+        {
+            PopupHelper.CloseMe(this);
+        }
+
+        /// <summary>
+        /// async void because Command takes an Action; an exception from OkCb cannot be awaited by
+        /// the caller.
+        /// </summary>
+        private async void GoOk()
+        {
+            // Closes before the callback runs, so OkCb runs after the popup is gone.
+            PopupHelper.CloseMe(this);
+            await this.OkCb();
+        }
+    }
 }

@@ -37,6 +37,12 @@ namespace XForms.Core
             Container = container;
         }
 
+        // The root page's view model is resolved right after this, so the service must be registered now.
+        protected override void PrepareViewFirst(NavigationPage navigationPage)
+        {
+            var navigationService = NavSv;
+        }
+
         string token;
         public virtual string Token
         {
