@@ -18,7 +18,7 @@ namespace TalroVia.Converters
             var furPath = string.Format("TalroVia.Imgs.OrderStatus.{0}.png", (int)furValue);
             try
             {
-                return ImageSource.FromResource(furPath, null);
+                return ImageSource.FromResource(furPath, typeof(OrderStatusIconConverter));
             }
             catch (Exception)
             {

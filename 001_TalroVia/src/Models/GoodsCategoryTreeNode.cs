@@ -1,3 +1,4 @@
+using System;
 using TalroVia.Service.Entity;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

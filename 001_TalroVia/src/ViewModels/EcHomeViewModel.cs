@@ -7,6 +7,7 @@ using TalroVia.Service.Entity;
 using Caliburn.Micro.Xamarin.Forms;
 using System.Linq;
 using TalroVia.Models;
+using TalroVia.Utils;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Services;
 using Plugin.Toasts;

@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using Xamarin.Forms;
 using TalroVia.Service.Entity;
 using AppClient;
-using TalroVia.Views.System;
 using TalroVia.Services;
 namespace TalroVia.ViewModels
 {

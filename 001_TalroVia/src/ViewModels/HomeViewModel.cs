@@ -2,7 +2,6 @@ using AppClient;
 using Caliburn.Micro;
 using Caliburn.Micro.Xamarin.Forms;
 using TalroVia.Service.Entity;
-using TalroVia.Views.System;
 using TalroVia.Services;
 using System;
 using System.Collections;

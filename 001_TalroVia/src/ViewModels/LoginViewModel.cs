@@ -245,7 +245,7 @@ namespace TalroVia.ViewModels
             // Only NotInstall is handled here. Every other result shows nothing from this method.
             var loginType = DependencyService.Get<IShare>(DependencyFetchTarget.GlobalInstance).ThirdPlatformLogin(sType);
             //返回0，表示无登录类型signIn(参数：QQ,WeiXin,WeiBo)
-            if (loginType == ThirdLoginType.NotInstall)
+            if (loginType == EShareStatus.NotInstalled)
             {
                 if (sType == "QQ")
                 {

@@ -2,6 +2,7 @@ using AsNum.XFControls;
 using Caliburn.Micro;
 using Caliburn.Micro.Xamarin.Forms;
 using TalroVia.Services;
+using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 

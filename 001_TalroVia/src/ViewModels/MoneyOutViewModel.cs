@@ -6,7 +6,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using TalroVia.Views.System;
 using TalroVia.Services;
 using Plugin.Toasts;
 

@@ -13,6 +13,7 @@ using AsNum.XFControls;
 using AsNum.XFControls.Services;
 using TalroVia.Services;
 using TalroVia.Models;
+using TalroVia.Utils;
 namespace TalroVia.ViewModels
 {
     /// <summary>

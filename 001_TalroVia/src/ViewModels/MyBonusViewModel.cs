@@ -8,6 +8,7 @@ using AppClient;
 using Caliburn.Micro.Xamarin.Forms;
 using Newtonsoft.Json;
 using TalroVia.Service.Entity;
+using Point = TalroVia.Service.Entity.Point;
 using TalroVia.Services;
 using TalroVia.ViewModels;
 using Xamarin.Forms;

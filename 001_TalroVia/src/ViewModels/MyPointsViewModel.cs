@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TalroVia.Service.Entity;
+using Point = TalroVia.Service.Entity.Point;
 using Xamarin.Forms;
 using System.Windows.Input;
 using System.Linq;

@@ -3,6 +3,7 @@ using Caliburn.Micro;
 using Caliburn.Micro.Xamarin.Forms;
 using Newtonsoft.Json;
 using TalroVia.Models;
+using TalroVia.Utils;
 using TalroVia.Service.Entity;
 using TalroVia.Services;
 using TalroVia.Views;
@@ -47,6 +48,22 @@ namespace TalroVia.ViewModels
 
         private IWXPay wp;
         private ApiBase api;
+
+        public RentLandViewModel(INavigationService ns)
+        {
+            NS = ns;
+            wp = DependencyService.Get<IWXPay>();
+            api = new ApiBase(App.CurApp.baseUrl, App.CurApp.Token);
+            AddCmd = new Command(AddCount);
+            MinusCmd = new Command(MinusCount);
+            GoScoreUseTipCmd = new Command(HelpSearchAddressCmd);
+            ShareRateCmd = new Command(GoShare);
+            NextStepCmd = new Command(GoNextStep);
+            PayTypes = new Dictionary<int, string> { { 0, "微信支付" }, { 1, "余额支付" }, { 2, "支付宝支付" } };
+            PayType = PayTypes.First();
+            StartT = DateTime.Today;
+            Count = 1;
+        }
 
         private void AddCount()
         {

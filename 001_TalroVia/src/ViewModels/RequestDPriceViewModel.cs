@@ -305,6 +305,14 @@ namespace TalroVia.ViewModels
         public ICommand RequestCmd { get; set; }
         public ICommand PayCmd { get; set; }
 
+        public RequestDPriceViewModel()
+        {
+            wp = DependencyService.Get<IWXPay>();
+            RequestCmd = new Command(ReqDPrice);
+            PayCmd = new Command(PayDPrice);
+            PayTypes = new Dictionary<int, string> { { 0, "微信支付" }, { 1, "余额支付" }, { 2, "支付宝支付" } };
+        }
+
         private async void ReqDPrice(object o)
         {
             errStr = "";
@@ -545,6 +553,11 @@ namespace TalroVia.ViewModels
         protected override void OnActivate()
         {
             DependencyService.Get<Services.IDataCollect>().OnPageStart("RequestDPriceView");
+            // One instance serves every order, so the user's token and the order's pay type are
+            // taken afresh each time the popup opens.
+            api = new AppClient.ApiBase(App.CurApp.baseUrl, App.CurApp.Token);
+            PayType = PayTypes.FirstOrDefault(MatchesOrderPayType);
+            LoadPlatBalance();
             base.OnActivate();
         }
 

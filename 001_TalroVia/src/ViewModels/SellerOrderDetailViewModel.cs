@@ -7,7 +7,6 @@ using AppClient;
 using Xamarin.Forms;
 using System.Collections;
 using TalroVia.Service.Entity;
-using TalroVia.Views.System;
 using TalroVia.Services;
 namespace TalroVia.ViewModels
 {

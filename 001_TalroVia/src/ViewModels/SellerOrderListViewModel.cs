@@ -4,6 +4,7 @@ using Caliburn.Micro.Xamarin.Forms;
 using TalroVia.Service.Entity;
 using TalroVia.Services;
 using TalroVia.Views;
+using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 

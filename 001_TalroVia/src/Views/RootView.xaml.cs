@@ -2,6 +2,12 @@ namespace TalroVia.Views
 {
     public partial class RootView : Xamarin.Forms.ContentPage
     {
+        public RootView()
+        {
+            InitializeComponent();
+            tab.ItemTemplate = CreateModelViewTemplate();
+        }
+
         private void __InitComponentRuntime()
         {
             Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(global::TalroVia.Views.RootView));
