@@ -1,5 +1,6 @@
 using Android.App;
 
+[assembly: Xamarin.Forms.Dependency(typeof(System.DeviceInfoBadu))]
 namespace System
 {
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TalroVia.Models;
+using TalroVia.Utils;
 
 using Android.App;
 using Android.Content;
@@ -24,7 +25,6 @@ using TalroVia.Models.Logistics;
 using TalroVia.Models.Wallet;
 using Com.Baidu.Location;
 using Android.Text;
-using Smg3Lib.Additions;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using ZXing.Net.Mobile.Android;

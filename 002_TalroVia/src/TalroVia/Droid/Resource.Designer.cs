@@ -593,12 +593,37 @@ namespace TalroVia.Droid
 			// aapt resource value: 0x7f0800ac
 			public const int umeng_socialize_text_yixincircle_key = 2131230892;
 			
+			// aapt resource value: 0x7f0800c3
+			public const int msg_generate_preId = 2131230915;
+			
+			// aapt resource value: 0x7f0800c4
+			public const int toast_loading = 2131230916;
+			
 			static String()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
 			
 			private String()
+			{
+			}
+		}
+		
+		public class Layout
+		{
+			
+			// aapt resource value: 0x7f030000
+			public const int Tabbar = 2130903040;
+			
+			// aapt resource value: 0x7f030001
+			public const int Toolbar = 2130903041;
+			
+			static Layout()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout()
 			{
 			}
 		}

@@ -1,6 +1,7 @@
 using System.IO;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TalroVia.Services.ImgResize))]
 namespace TalroVia.Services
 {
     public class ImgResize : IImgResize

@@ -50,8 +50,8 @@ namespace XForms.Core
             {
 
                 // Null or empty counts as unset, so an empty cached token makes each read go back
-                // to settings.
-                if (!string.IsNullOrEmpty(token))
+                // to settings; a token removed from settings (logout) is unset too.
+                if (!string.IsNullOrEmpty(token) && Application.Current.Properties.ContainsKey("access_token"))
                     return token;
                 token = Application.Current.Get<string>("access_token");
                 return token;

@@ -13,18 +13,18 @@ namespace TalroVia.Droid.Dependency
         public EShareStatus SendMessage(string appid, string title, string description, string icon, int type, string url)
         {
             if (!MainActivity.activityInstance.IsQQInstalled())
-                return EShareStatus.NOT_INSTALLED;
+                return EShareStatus.NotInstalled;
             var web = new Com.Umeng.Socialize.Media.UMWeb(url);
             web.Title = title;//标题
             web.SetThumb(new Com.Umeng.Socialize.Media.UMImage(MainActivity.activityInstance, icon));  //缩略图
             web.Description = description;//描述
             new Com.Umeng.Socialize.ShareAction(MainActivity.activityInstance)
-                    .SetPlatform(Com.Umeng.Socialize.Bean.SHARE_MEDIA.Qq)
+                    .SetPlatform(type == 1 ? Com.Umeng.Socialize.Bean.SHARE_MEDIA.Qzone : Com.Umeng.Socialize.Bean.SHARE_MEDIA.Qq)
                     .WithMedia(web)
                     .SetCallback(MainActivity.activityInstance.umShareListener)//回调监听器
                     .Share();
-            // PENDING because the outcome is reported later to umShareListener, not returned here.
-            return EShareStatus.PENDING;
+            // Unknown because the outcome is reported later to umShareListener, not returned here.
+            return EShareStatus.Unknown;
         }
 
     }

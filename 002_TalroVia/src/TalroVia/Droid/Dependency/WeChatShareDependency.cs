@@ -16,7 +16,7 @@ namespace TalroVia.Droid.Dependency
         public EShareStatus SendMessage(string appid, string title, string description, string icon, int scene, string url)
         {
             if (!MainActivity.activityInstance.IsWeChatInstalled())
-                return EShareStatus.NOT_INSTALLED;
+                return EShareStatus.NotInstalled;
             IWXAPI api = MainActivity.activityInstance.wxApi;
 
             var webpage = new WXWebpageObject();
@@ -51,7 +51,7 @@ namespace TalroVia.Droid.Dependency
                 if (thumbBmp != null)
                     thumbBmp.Dispose();
 
-                return success ? EShareStatus.SUCCESS : EShareStatus.FAIL;
+                return success ? EShareStatus.Success : EShareStatus.Fail;
             }
             finally
             {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TalroVia.Droid.Services.DataCollectImpl))]
 namespace TalroVia.Droid.Services
 {
     /// <summary>

@@ -24,6 +24,7 @@ using FFImageLoading.Forms;
 using ZXing.Net.Mobile.Forms.Android;
 using Rg.Plugins.Popup.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TalroVia.Droid.Services.DeviceImpl))]
 namespace TalroVia.Droid.Services
 {
     /// <summary>

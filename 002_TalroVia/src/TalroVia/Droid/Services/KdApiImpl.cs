@@ -1,5 +1,6 @@
 using TalroVia.Droid.Util;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TalroVia.Droid.Services.KdApiImpl))]
 namespace TalroVia.Droid.Services
 {
     /// <summary>

@@ -4,6 +4,7 @@ using System;
 using System.Text;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TalroVia.Droid.Services.WXPayImpl))]
 namespace TalroVia.Droid.Services
 {
     /// <summary>
