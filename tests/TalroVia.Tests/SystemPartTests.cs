@@ -70,7 +70,7 @@ namespace TalroVia.Tests
         [Fact]
         public async Task CommandIsBusyWhileItRunsAndItsErrorBecomesAToast()
         {
-            Headless.Init();
+            Forms.Init(null, null);
             var toasts = new ToastLog();
             DependencyService.RegisterSingleton<IToastNotificator>(toasts);
             var vm = new BusyVM();
@@ -87,7 +87,7 @@ namespace TalroVia.Tests
         [Fact]
         public async Task NavigationSetsAPrivatePropertyBeforeActivating()
         {
-            Headless.Init();
+            Forms.Init(null, null);
             var container = new SimpleContainer();
             container.Instance(container);
             container.PerRequest<NavRootViewModel>();

@@ -146,8 +146,8 @@ namespace TalroVia.ViewModels
                 err = "请填写寄件人、电话和寄件地址";
             else if (string.IsNullOrWhiteSpace(Model.Consignee) || string.IsNullOrWhiteSpace(Model.ToTel) || Model.To == null)
                 err = "请填写收件人、电话和收件地址";
-            else if (string.IsNullOrWhiteSpace(Model.GoodsName) || Model.Qty < 1)
-                err = "请填写物品和件数";
+            else if (Model.Qty < 1)
+                err = "请填写件数";
             else if (Service == null)
                 err = "请选择服务点";
             if (err != null)
@@ -157,6 +157,7 @@ namespace TalroVia.ViewModels
             }
             Model.ExpressId = Service.Id;
             Model.ExpressDesc = Service.Title;
+            Model.DeliveryType = IsDoor ? "上门取件" : "送到服务点";
             Model.DoorFee = DoorFee;
             // The courier's surcharge form reads the door fee per extra piece from To.District.
             Model.To.District = DoorFee.ToString(CultureInfo.InvariantCulture);
@@ -168,7 +169,7 @@ namespace TalroVia.ViewModels
             Model.ShareMoney = ShareMoney;
             Model.ReferralCode = App.CurApp.UserId.ToString();
             Model.UpT = DateTime.Now;
-            var errStr = await Pay($"拜托送 {Model.GoodsName}", "P", "api/Senders", async (mId, oId) =>
+            var errStr = await Pay($"拜托送 {Model.Qty}件", "P", "api/Senders", async (mId, oId) =>
             {
                 Model.PayOId = mId;
                 Model.OId = oId;
