@@ -10,5 +10,5 @@ dotnet stubs/Server/bin/Debug/net10.0/Server.dll "$port" > server.log 2>&1 &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
 until curl -s -o /dev/null "http://127.0.0.1:$port/"; do sleep 0.2; done
-export TALROVIA_BASEURL="http://127.0.0.1:$port" TALROVIA_KDAPIURL="http://127.0.0.1:$port"
+export TALROVIA_BASEURL="http://127.0.0.1:$port" TALROVIA_KDAPIURL="http://127.0.0.1:$port" TALROVIA_WXPAYURL="http://127.0.0.1:$port"
 dotnet stubs/Android.Host/bin/Debug/net10.0/Android.Host.dll

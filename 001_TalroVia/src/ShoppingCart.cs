@@ -98,19 +98,8 @@ namespace TalroVia
             }
             else
             {
-                var shop = Datas.ToList().Find(item => item.Data.IsShop && item.Data.Code.Equals(o.Data.Code));
-                shop.Data.Price = shop.Data.Price0;
-                // The removed row's amount is given back to the free-delivery threshold. Price is
-                // first restored to the full fee, then zeroed again if the threshold is still met.
-                shop.Data.Qty += (int)o.Amount;
-                if (shop.Data.Qty <= 0)
-                {
-                    shop.Data.Qty = 0;
-                    shop.Data.Price = 0;
-                }
-
-                shop.NotifyOfPropertyChange(() => shop.PostPrice);
-                shop.NotifyOfPropertyChange(() => shop.FreePost);
+                // The shop row is rebuilt from the checked goods that are left.
+                T_PropertyChanged(o, null);
             }
         }
 
@@ -180,7 +169,7 @@ namespace TalroVia
                                             {
                                                 var command = IoC.Get<CommitOrderViewModel>();
                                                 // An empty Id marks a new order. DoRePay sets it to
-                                                // the past order's PId instead.
+                                                // the past order's Id instead.
                                                 command.Model.Id = "";
                                                 // Share state and the server-side share rate are
                                                 // cleared before every checkout so that no earlier
@@ -329,7 +318,8 @@ namespace TalroVia
                 if (shop.Qty <= 0)
                 {
                     shop.Qty = 0;
-                    shop.Price = 0;
+                    if (data.Details.First().FreePost >= 0)
+                        shop.Price = 0;
                 }
 
 
@@ -340,7 +330,7 @@ namespace TalroVia
 
             // The order's Id, address and contact details are copied in so that checkout pays the
             // existing order rather than creating a new one.
-            IoC.Get<CommitOrderViewModel>().Model.Id = data.PId;
+            IoC.Get<CommitOrderViewModel>().Model.Id = data.Id;
             IoC.Get<CommitOrderViewModel>().Model.Desc = data.Desc;
             IoC.Get<CommitOrderViewModel>().Model.Loc = data.Loc;
             IoC.Get<CommitOrderViewModel>().Model.Name = data.Name;
@@ -380,8 +370,8 @@ namespace TalroVia
                 {
                     var shop = Datas.ToList().Find(item => item.Data.IsShop && item.Data.Code.Equals(data.Code));
                     shop.Data.Price = shop.Data.Price0;
-                    // Price is cast to int before multiplying, so the fractional part of the unit
-                    // price is dropped from the amount taken off the threshold.
+                    // A first estimate from the list price; T_PropertyChanged below rebuilds it
+                    // from the amounts actually charged.
                     shop.Data.Qty -= (int)data.Price * data.Qty;
                     if (shop.Data.Qty <= 0)
                     {
@@ -403,6 +393,7 @@ namespace TalroVia
                     // Only goods rows are hooked, so that count or check changes recompute the
                     // shop fee.
                     scData.PropertyChanged += T_PropertyChanged;
+                    T_PropertyChanged(scData, null);
                 }
                 else
                 {
@@ -434,6 +425,7 @@ namespace TalroVia
                     Datas.Add(scData);
 
                     scData.PropertyChanged += T_PropertyChanged;
+                    T_PropertyChanged(scData, null);
                 }
 
                 // The server is told only when signed in and only about entries not already in
@@ -456,6 +448,7 @@ namespace TalroVia
                             if (string.IsNullOrEmpty(res.Item1))
                             {
                                 App.CurApp.MyCarts = res.Item2;
+                                GetedFromServer = true;
                                 foreach (var mycard in App.CurApp.MyCarts)
                                 {
                                     if (mycard.Id != data.Id)
@@ -512,7 +505,9 @@ namespace TalroVia
                 if (shop.Data.Qty <= 0)
                 {
                     shop.Data.Qty = 0;
-                    shop.Data.Price = 0;
+                    // A negative FreePost means the shop never delivers for free.
+                    if (shop.Data.FreePost >= 0)
+                        shop.Data.Price = 0;
                 }
 
                 // A shop row is checked exactly when at least one of its goods is, which also

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using Stopwatch = System.Diagnostics.Stopwatch;
+using DiagnosticListener = System.Diagnostics.DiagnosticListener;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -22,8 +23,8 @@ namespace Android.Host
 {
     /// <summary>
     /// The phone. Start() launches the app and returns the first screen; Do(command) runs one of
-    /// "tap N", "type N text", "enter N", "back", "scan FILE", lets the app settle and returns the
-    /// screen. On the screen each thing that can be tapped or typed into has a number [N].
+    /// "tap N", "type N text", "enter N", "back", "scan FILE", "scroll N", "pull N", lets the app settle
+    /// and returns the screen. On the screen each thing that can be tapped or typed into has a number [N].
     /// The calling thread becomes the app's main thread.
     /// </summary>
     public class Phone
@@ -60,6 +61,33 @@ namespace Android.Host
                 else
                     otherApp();
             };
+            // The app's HTTP requests in flight: the phone is not quiet while one is out.
+            DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(l =>
+            {
+                if (l.Name == "HttpHandlerDiagnosticListener")
+                    l.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
+                    {
+                        if (e.Key == "System.Net.Http.Request") Interlocked.Increment(ref requests);
+                        else if (e.Key == "System.Net.Http.Response") Interlocked.Decrement(ref requests);
+                    }), name => name == "System.Net.Http.Request" || name == "System.Net.Http.Response");
+            }));
+        }
+
+        static int requests;
+
+        class Observer<T> : IObserver<T>
+        {
+            readonly Action<T> next;
+            public Observer(Action<T> next) => this.next = next;
+            public void OnNext(T value) => next(value);
+            public void OnCompleted() { }
+            public void OnError(Exception error) { }
+        }
+
+        /// <summary>A new app process: no message subscriber of an app run before in this process survives.</summary>
+        static void FreshProcess()
+        {
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static)?.Invoke(null, null);
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) => current?.Open(Alert(args)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, args) => current?.Open(Sheet(args)));
         }
@@ -68,6 +96,7 @@ namespace Android.Host
         readonly List<Dialog> dialogs = new List<Dialog>();
         readonly List<string> events = new List<string>();
         readonly List<Target> targets = new List<Target>();
+        readonly List<ListView> lists = new List<ListView>();
         List<Page> shown = new List<Page>();
         int toastsSeen;
         VisualElement focused;
@@ -78,12 +107,12 @@ namespace Android.Host
 
         public bool Closed => app != null && activities.Count == 0;
 
-        /// <summary>The page in front: the top popup, else the top modal page, else the main page's current page.</summary>
+        /// <summary>The page in front: the top visible popup, else the top modal page, else the main page's current page.</summary>
         public Page TopPage
         {
             get
             {
-                var popups = PopupNavigation.PopupStack;
+                var popups = PopupNavigation.PopupStack.Where(p => p.IsVisible).ToList();
                 if (popups.Count > 0)
                     return popups[popups.Count - 1];
                 var main = Application.Current?.MainPage;
@@ -98,6 +127,7 @@ namespace Android.Host
         public string Start(string appAssembly = "TalroVia.Droid")
         {
             current = this;
+            FreshProcess();
             Looper.PrepareMainLooper();
             // A fresh start: nothing left on screen by an app run before in this process.
             while (PopupNavigation.PopupStack.Count > 0)
@@ -124,7 +154,8 @@ namespace Android.Host
                     case "enter": Use(parts, t => t.Enter); break;
                     case "back": Back(); break;
                     case "scan": Scan(command.Trim().Substring(4).Trim()); break;
-                    default: events.Add("? commands: tap N, type N text, enter N, back, scan FILE, quit"); break;
+                    case "scroll": case "pull": Finger(parts); break;
+                    default: events.Add("? commands: tap N, type N text, enter N, back, scan FILE, scroll N, pull N, quit"); break;
                 }
             }
             catch (Exception e)
@@ -151,7 +182,7 @@ namespace Android.Host
                 bool busy;
                 try
                 {
-                    busy = Looper.MainLooper.RunPending() > 0 | Render();
+                    busy = Looper.MainLooper.RunPending() > 0 | Render() | Volatile.Read(ref requests) > 0;
                 }
                 catch (Exception e)
                 {
@@ -170,6 +201,7 @@ namespace Android.Host
         {
             var lines = new List<string>();
             targets.Clear();
+            lists.Clear();
             var page = TopPage;
             if (TopActivity == null)
                 lines.Add("(no app running)");
@@ -222,6 +254,18 @@ namespace Android.Host
                 action();
             else
                 events.Add("error: [" + n + "] does not take " + parts[0]);
+        }
+
+        /// <summary>A finger on list N (the Nth list on screen, from the top): "scroll" to its end shows its
+        /// last row, "pull" down refreshes it.</summary>
+        void Finger(string[] parts)
+        {
+            if (parts.Length < 2 || !int.TryParse(parts[1], out var n) || n < 1 || n > lists.Count)
+                events.Add("error: no list " + (parts.Length > 1 ? parts[1] : "") + " on screen");
+            else if (parts[0] == "pull")
+                lists[n - 1].SendRefreshing();
+            else if (((ITemplatedItemsView<Cell>)lists[n - 1]).TemplatedItems is var items && items.Count > 0)
+                lists[n - 1].SendCellAppearing((lists[n - 1].IsGroupingEnabled ? items.GetGroup(items.Count - 1) : items).LastOrDefault());
         }
 
         /// <summary>Hardware back: a dialog is cancelled, a popup closed, else the activity handles it.</summary>
@@ -397,6 +441,10 @@ namespace Android.Host
                 case Picker picker:
                     lines.Add(indent + Numbered(new Target { Tap = () => Open(Choices(picker)), Enabled = enabled }) + "picker \"" + picker.Title + "\": " + (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : ""));
                     return;
+                case DatePicker date:
+                    // "type N 2026-12-31" picks a day, as the calendar dialog would.
+                    lines.Add(indent + Numbered(new Target { Type = t => date.Date = DateTime.Parse(t, System.Globalization.CultureInfo.InvariantCulture), Enabled = enabled }) + "date: " + date.Date.ToString("yyyy-MM-dd"));
+                    return;
                 case ListView list:
                     Rows(list, lines, indent);
                     return;
@@ -434,6 +482,7 @@ namespace Android.Host
         /// <summary>The header, each row (tapped as the list would) and the footer.</summary>
         void Rows(ListView list, List<string> lines, string indent)
         {
+            lists.Add(list);
             if (list.HeaderElement != null)
                 Walk(list.HeaderElement, lines, null, indent);
             var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;

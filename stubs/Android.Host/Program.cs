@@ -1,5 +1,5 @@
 // The device as a console program: prints each screen and reads the user's commands from standard
-// input ("tap N", "type N text", "enter N", "back", "scan FILE", "quit").
+// input ("tap N", "type N text", "enter N", "back", "scan FILE", "scroll N", "pull N", "quit").
 using System;
 using System.Text;
 

@@ -24,9 +24,11 @@ namespace Android.OS
     /// <summary>Posts to the main thread's looper.</summary>
     public class Handler : Java.Lang.Object
     {
+        readonly Looper looper = Looper.MainLooper;
+
         public bool PostDelayed(Action action, long delayMillis)
         {
-            Looper.MainLooper.PostDelayed(action, delayMillis);
+            looper.PostDelayed(action, delayMillis);
             return true;
         }
     }

@@ -160,12 +160,14 @@ namespace Xamarin.Forms.Platform.Android
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
+            // On the looper of this app's process: a timer ends with it.
+            var looper = Looper.MainLooper;
             void Tick()
             {
                 if (callback())
-                    Looper.MainLooper.PostDelayed(Tick, (long)interval.TotalMilliseconds);
+                    looper.PostDelayed(Tick, (long)interval.TotalMilliseconds);
             }
-            Looper.MainLooper.PostDelayed(Tick, (long)interval.TotalMilliseconds);
+            looper.PostDelayed(Tick, (long)interval.TotalMilliseconds);
         }
 
         public void QuitApplication() => (Forms.Context as global::Android.App.Activity)?.Finish();

@@ -1,7 +1,7 @@
 // Stand-in for the Umeng social (share, third-party sign-in) and analytics SDK bindings, written from
 // the Android head's calls only. The QQ, WeChat and Weibo apps count as installed unless a test marks
 // their package missing (Android.Content.PM.PackageManager.Missing). A share reports success to its
-// listener; a sign-in completes with an open id made of the platform and a counter. Analytics calls
+// listener; a sign-in completes with the open id of the account signed in to the platform's app. Analytics calls
 // are recorded in MobclickAgent.Events.
 using System;
 using System.Collections.Generic;
@@ -99,7 +99,6 @@ namespace Com.Umeng.Socialize
     public class UMShareAPI : Java.Lang.Object
     {
         static readonly UMShareAPI instance = new UMShareAPI();
-        static int signIns;
 
         public static UMShareAPI Get(Context context) => instance;
 
@@ -118,7 +117,8 @@ namespace Com.Umeng.Socialize
 
         public bool IsInstall(Activity activity, SHARE_MEDIA platform) => PackageManager.IsInstalled(AppOf(platform));
 
-        /// <summary>Signs in through the platform's app: the listener gets its open id ("uid" and "openid").</summary>
+        /// <summary>Signs in through the platform's app: the listener gets the open id ("uid" and "openid") of the
+        /// one account signed in there, the same at each sign-in, so an id bound once logs in again.</summary>
         public void GetPlatformInfo(Activity activity, SHARE_MEDIA platform, IUMAuthListener listener)
         {
             listener.OnAuthStart(platform);
@@ -127,7 +127,7 @@ namespace Com.Umeng.Socialize
                 listener.OnAuthError(platform, 0, new Java.Lang.Throwable("没有安装应用"));
                 return;
             }
-            var openId = platform + "-" + Interlocked.Increment(ref signIns);
+            var openId = platform + "-10001";
             ActivityThread.SwitchApp(() => listener.OnAuthComplete(platform, 2,
                 new Dictionary<string, string> { { "uid", openId }, { "openid", openId } }));
         }

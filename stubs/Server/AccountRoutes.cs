@@ -200,7 +200,7 @@ namespace TalroVia.Server
                 u.LastCard = new BaseDto { Name = d.Name, Code = d.Code, Desc = d.Desc, Qty = d.Qty };
                 return T;
             });
-            R(app, s, A + "GetMyLastMoneyOut", q => q.Me.LastCard ?? new BaseDto());
+            R(app, s, A + "GetMyLastMoneyOut", q => q.Me.LastCard);
             R(app, s, A + "GetMyMoneys", q => q.PageOf(q.Me.Moneys));
             R(app, s, A + "GetMyPoints", q => q.PageOf(q.Me.PointRows));
             R(app, s, A + "GetMyBonus", q => q.PageOf(q.Me.BonusRows));

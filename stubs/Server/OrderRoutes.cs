@@ -153,6 +153,9 @@ namespace TalroVia.Server
                     o.Id = s.NextId("D"); o.OrderNO = "BT" + DateTime.Now.ToString("yyMMddHHmmss") + s.Digits(2); o.UpT = DateTime.Now; o.Status = OrderStatus.New; o.OkT = null;
                     o.Expresses ??= new List<Ec_Express>();
                     if (o.Price2 <= 0) o.Price2 = o.Price;
+                    // the service point's rates for what the courier may add later (RequestDPrice)
+                    var sp = s.ServicePoints.FirstOrDefault(p => p.Id == o.ExpressId) ?? throw new Err("请选择服务点");
+                    o.FPrice = sp.Price; o.CPrice = sp.PostPrice; o.HasSb3 = true; o.Sb3Name = sp.Title; o.Sb3Tel = sp.Code;
                 }
                 o.PayType = b.PayType; o.OId = b.OId; o.PayOId = b.PayOId;
                 if (o.PayType == 1) { PayFromBalance(u, (double)o.Price2, o.Score, PointTypes.Order, "拜托送 " + o.OrderNO); o.Status = OrderStatus.Paied; }
@@ -168,7 +171,8 @@ namespace TalroVia.Server
             {
                 var u = q.Me;
                 int st = q.Int("status");
-                return q.PageOf(Enumerable.Reverse(s.Sends).Where(r => (r.Sender == u || r.Courier == u) && ((int)r.Order.Status & st) == st).Select(r => r.Order));
+                bool open(SendRec r) => u.IsPoster && r.Courier == null && r.Order.Status.HasFlag(OrderStatus.Paied);
+                return q.PageOf(Enumerable.Reverse(s.Sends).Where(r => (r.Sender == u || r.Courier == u || open(r)) && ((int)r.Order.Status & st) == st).Select(r => r.Order));
             });
             R(app, s, S + "PickGood", q =>
             {
@@ -225,8 +229,9 @@ namespace TalroVia.Server
                 var o = Send(q, b.Id).Order;
                 if (o.TotalDPrice <= 0) throw new Err("没有待支付的差价");
                 if (o.DPricePayFlag == 1) throw new Err("差价已支付");
-                if (b.PayType == 1) { PayFromBalance(q.Me, o.TotalDPrice, 0, PointTypes.Order, "补差价 " + o.OrderNO); o.DPricePayFlag = 1; }
-                else { o.DMId = b.DMId; o.DOId = b.DOId; AwaitPay(s, () => o.DPricePayFlag = 1, o.DOId, o.DMId); }
+                void paid() { o.DPricePayFlag = 1; o.Price2 += (decimal)o.TotalDPrice; }
+                if (b.PayType == 1) { PayFromBalance(q.Me, o.TotalDPrice, 0, PointTypes.Order, "补差价 " + o.OrderNO); paid(); }
+                else { o.DMId = b.DMId; o.DOId = b.DOId; AwaitPay(s, paid, o.DOId, o.DMId); }
                 return T;
             });
             foreach (var n in new[] { "PayQuery", "AliPayQuery", "DPayQuery", "AliDPayQuery" }) R(app, s, S + n, PayQuery);

@@ -14,6 +14,9 @@ namespace TalroVia.Server
             return q.S.EcBuyer[o.Id] == q.Me ? o : throw new Err(403, "无权操作此订单");
         }
 
+        /// <summary>The orders of one checkout: their Ids joined by commas.</summary>
+        static List<EcDto> MyEcOrders(Q q, string ids) => (ids ?? "").Split(',').Select(id => MyEcOrder(q, id)).ToList();
+
         static void EcPaid(EcDto o, User u)
         {
             if (o.Tag != 0) return;
@@ -33,7 +36,7 @@ namespace TalroVia.Server
                     && (q.Bool("isPre") != true || g.Checked));
                 if (pid == "生活超市") l = l.Where(g => (x != 0 || y != 0) && Km(x, y, g.Loc.Longitude, g.Loc.Latitude) <= 50);
                 Func<EcDto, double> k = q["sort"] == "Price" ? SalePrice : g => g.N;
-                return q.PageOf(q.Bool("isDescending") == true ? l.OrderByDescending(k) : l.OrderBy(k));
+                return q.PageOf(q["sort"] == null ? l : q.Bool("isDescending") == true ? l.OrderByDescending(k) : l.OrderBy(k));
             });
             R(app, s, "/api/sku/Search", q =>
             {
@@ -70,8 +73,6 @@ namespace TalroVia.Server
                     : u.Cart.Where(c => string.IsNullOrEmpty(b.Title) || c.Code == b.Title).ToList();
                 if (lines == null || lines.Count == 0) throw new Err("订单中没有商品");
                 var goods = lines.Select(l => s.Goods.FirstOrDefault(g => g.Id == l.Id) ?? throw new Err("商品不存在：" + l.Name)).ToList();
-                var shop = s.Shops.First(o => o.Code == goods[0].Code);
-                if (goods.Any(g => g.Code != shop.Code)) throw new Err("一个订单只能包含同一店铺的商品");
                 for (int i = 0; i < lines.Count; i++)
                 {
                     if (lines[i].Qty <= 0) throw new Err("数量无效");
@@ -79,47 +80,66 @@ namespace TalroVia.Server
                 }
                 if (b.Score > u.Points) throw new Err("积分不足");
                 var addr = !string.IsNullOrEmpty(b.Name) ? new BaseDto { Name = b.Name, Code = b.Tel, Loc = b.Loc } : u.Addresses.FirstOrDefault(a => a.Qty == 1) ?? throw new Err("请选择收货地址");
-                var outLines = lines.Select((l, i) => new EcDto
+                // The cart may hold the goods of several shops: one order per shop, each with its own
+                // delivery fee; the points used are shared out by amount.
+                int rate = Math.Min(Math.Max(b.ShareRate, 0), u.ShareRate), scoreLeft = b.Score;
+                double all = lines.Select((l, i) => SalePrice(goods[i]) * l.Qty).Sum();
+                var shops = goods.Select(g => g.Code).Distinct().ToList();
+                var orders = shops.Select(code =>
                 {
-                    Id = goods[i].Id, Name = goods[i].Name, Code = shop.Code, Price = SalePrice(goods[i]), Qty = l.Qty, Unit = goods[i].Items?.Values.FirstOrDefault(),
-                    Price0 = shop.Price0, FreePost = shop.FreePost, IsFarmProduct = goods[i].IsFarmProduct, IsGroupSales = goods[i].IsGroupSales
+                    var shop = s.Shops.First(o => o.Code == code);
+                    var outLines = lines.Select((l, i) => (l, i)).Where(x => goods[x.i].Code == code).Select(x => new EcDto
+                    {
+                        Id = goods[x.i].Id, Name = goods[x.i].Name, Code = shop.Code, Price = SalePrice(goods[x.i]), Qty = x.l.Qty, Unit = goods[x.i].Items?.Values.FirstOrDefault(),
+                        Price0 = shop.Price0, FreePost = shop.FreePost, IsFarmProduct = goods[x.i].IsFarmProduct, IsGroupSales = goods[x.i].IsGroupSales, SalerName = goods[x.i].SalerName
+                    }).ToList();
+                    double sub = outLines.Sum(l => l.Price * l.Qty), fee = shop.FreePost < 0 || sub < shop.FreePost ? shop.Price0 : 0;
+                    int score = code == shops.Last() ? scoreLeft : (int)Math.Round(b.Score * sub / all);
+                    scoreLeft -= score;
+                    return new EcDto
+                    {
+                        Id = s.NextId("E"), PId = DateTime.Now.ToString("yyMMddHHmmss") + s.Digits(3), Title = shop.Code, Code = shop.Code, SalerName = shop.Name, CsTel = shop.Tel,
+                        Name = addr.Name, Tel = addr.Code, Loc = addr.Loc, Desc = b.Desc, Tag = 0, Upt = DateTime.Now, N = outLines.Sum(l => l.Qty), Price0 = fee, Score = score,
+                        Price = Math.Max(0, Math.Round(sub + fee - score * s.ScoreRate - Math.Round(sub * rate / 100.0, 2), 2)), ShareRate = rate,
+                        IsFarmProduct = outLines.Any(l => l.IsFarmProduct), IsGroupSales = outLines.Any(l => l.IsGroupSales), Expresses = new List<Ec_Express>(),
+                        Data = new Dictionary<string, byte[]> { [shop.Code] = PbfHelper.Serialize(outLines) }
+                    };
                 }).ToList();
-                double sub = outLines.Sum(l => l.Price * l.Qty), fee = shop.FreePost < 0 || sub < shop.FreePost ? shop.Price0 : 0;
-                int rate = Math.Min(Math.Max(b.ShareRate, 0), u.ShareRate);
-                var o = new EcDto
-                {
-                    Id = s.NextId("E"), PId = DateTime.Now.ToString("yyMMddHHmmss") + s.Digits(3), Title = shop.Code, Code = shop.Code, SalerName = shop.Name, CsTel = shop.Tel,
-                    Name = addr.Name, Tel = addr.Code, Loc = addr.Loc, Desc = b.Desc, Tag = 0, Upt = DateTime.Now, N = outLines.Sum(l => l.Qty), Price0 = fee, Score = b.Score,
-                    Price = Math.Max(0, Math.Round(sub + fee - b.Score * s.ScoreRate - Math.Round(sub * rate / 100.0, 2), 2)), ShareRate = rate,
-                    IsFarmProduct = outLines.Any(l => l.IsFarmProduct), IsGroupSales = outLines.Any(l => l.IsGroupSales), Expresses = new List<Ec_Express>(),
-                    Data = new Dictionary<string, byte[]> { [shop.Code] = PbfHelper.Serialize(outLines) }
-                };
-                if (q.Int("payType", -1) == 1) { PayFromBalance(u, o.Price, o.Score, PointTypes.EcOrder, "订单支付 " + o.PId); o.Tag = 1; }
-                else AwaitPay(s, () => EcPaid(o, u), q["OId"], q["MId"]);
+                if (q.Int("payType", -1) == 1) { PayFromBalance(u, orders.Sum(o => o.Price), b.Score, PointTypes.EcOrder, "订单支付 " + string.Join(",", orders.Select(o => o.PId))); orders.ForEach(o => o.Tag = 1); }
+                else AwaitPay(s, () => orders.ForEach(o => EcPaid(o, u)), q["OId"], q["MId"]);
                 for (int i = 0; i < lines.Count; i++) { goods[i].Qty -= lines[i].Qty; goods[i].N += lines[i].Qty; }
-                s.EcOrders.Add(o);
-                s.EcBuyer[o.Id] = u;
-                return JsonConvert.SerializeObject(new { o.Id });
+                s.EcOrders.AddRange(orders);
+                orders.ForEach(o => s.EcBuyer[o.Id] = u);
+                return JsonConvert.SerializeObject(new { Id = string.Join(",", orders.Select(o => o.Id)) });
             });
             R(app, s, O + "ReGoMyPay", q =>
             {
-                var o = MyEcOrder(q, q.Obj<BaseDto>().Id);
-                if (o.Tag != 0) throw new Err("订单已支付");
-                PayFromBalance(q.Me, o.Price, o.Score, PointTypes.EcOrder, "订单支付 " + o.PId);
-                o.Tag = 1;
+                var os = MyEcOrders(q, q.Obj<BaseDto>().Id);
+                if (os.Any(o => o.Tag != 0)) throw new Err("订单已支付");
+                PayFromBalance(q.Me, os.Sum(o => o.Price), os.Sum(o => o.Score), PointTypes.EcOrder, "订单支付 " + string.Join(",", os.Select(o => o.PId)));
+                os.ForEach(o => o.Tag = 1);
                 return T;
             });
             Func<Q, object> rego = q =>
             {
-                var o = MyEcOrder(q, q["Id"]);
-                if (o.Tag != 0) throw new Err("订单已支付");
-                AwaitPay(s, () => EcPaid(o, q.Me), q["OId"], q["MId"]);
+                var os = MyEcOrders(q, q["Id"]);
+                if (os.Any(o => o.Tag != 0)) throw new Err("订单已支付");
+                AwaitPay(s, () => os.ForEach(o => EcPaid(o, q.Me)), q["OId"], q["MId"]);
                 return T;
             };
             R(app, s, O + "ReGoWeiXinPay", rego);
             R(app, s, O + "ReGoAliPay", rego);
             R(app, s, O + "PayQuery", PayQuery);
             R(app, s, O + "AliPayQuery", PayQuery);
+            // WeChat Pay's merchant API (billing): a unified order gets a prepay id; a trade is paid only
+            // when marked paid (by its trade number or prepay id).
+            string Wx(Q q, string n) => System.Text.RegularExpressions.Regex.Match(q.Body, $"<{n}>(.*?)</{n}>").Groups[1].Value;
+            R(app, s, "/pay/unifiedorder", q => $"<xml><return_code>SUCCESS</return_code><result_code>SUCCESS</result_code><prepay_id>wx{Wx(q, "out_trade_no")}</prepay_id></xml>");
+            R(app, s, "/pay/orderquery", q =>
+            {
+                var no = Wx(q, "out_trade_no");
+                return $"<xml><return_code>SUCCESS</return_code><trade_state>{(s.Paid.Contains(no) || s.Paid.Contains("wx" + no) ? "SUCCESS" : "NOTPAY")}</trade_state></xml>";
+            });
             R(app, s, O + "GetList", q =>
             {
                 var u = q.Me;

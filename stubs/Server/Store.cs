@@ -77,7 +77,12 @@ namespace TalroVia.Server
             }
         }
 
-        public void SendSms(string phone, string text) => Sms.Add(phone + ": " + text);
+        /// <summary>The SMS gateway: the message is kept and shown in the server's log.</summary>
+        public void SendSms(string phone, string text)
+        {
+            Sms.Add(phone + ": " + text);
+            Console.WriteLine("SMS " + phone + ": " + text);
+        }
 
         public static void AddRow(List<Point> rows, PointTypes t, double v, string desc) =>
             rows.Insert(0, new Point { ID = Guid.NewGuid().ToString("N"), PointType = t, Value = v, Time = DateTime.Now, Desc = desc });
@@ -109,6 +114,7 @@ namespace TalroVia.Server
             u1.Addresses.Add(new BaseDto { Id = "A1", Name = "张三", Code = "13800000000", Qty = 1, Loc = Loc(111.97, 28.90, "湖南省常德市汉寿县龙阳镇1号") });
             var u2 = NewUser("13900000000", "123456", "农场主");
             u2.Balance = 100; u2.ShopCode = "S01";
+            NewUser("13700000000", "123456", "张师傅").IsPoster = true;   // courier: sees paid parcels nobody has picked up
 
             EcDto Shop(string code, string name, string pid, double fee, double free, LbsPostion loc) => new EcDto
             {
@@ -126,7 +132,7 @@ namespace TalroVia.Server
                 {
                     Id = id, Name = name, Code = shop, Title = s.Title, PId = pid, Type = type, Sub = sub, Price = price, PromotionalPrice = promo, N = n, Qty = qty,
                     Checked = chk, IsGroupSales = chk && pid == "团购专区", GroupStopDate = DateTime.Today.AddDays(7), IsPoor = poor, IsFarmProduct = pid == "生态农品",
-                    Tag = tag, Price0 = s.Price0, FreePost = s.FreePost, Desc = name + "，产地直供", Addr = s.Addr, Loc = s.Loc, SalerName = s.SalerName, Tel = s.Tel,
+                    Tag = tag, Price0 = s.Price0, FreePost = s.FreePost, Desc = name + "，产地直供", Addr = s.Addr, Loc = s.Loc, SalerName = s.SalerName, Tel = s.Tel, CsTel = s.Tel,
                     Upt = DateTime.Today, Items = new Dictionary<string, string> { ["main"] = Img(id) }, DetailImgs = new Dictionary<string, string> { ["d1"] = Img(id + "d") }
                 });
             }
@@ -144,6 +150,12 @@ namespace TalroVia.Server
             G("G12", "品牌米粉", "S02", "品牌仓", 25, 40, 60);
             G("G13", "预售柑橘", "S01", "团购预售", 50, 5, 200, chk: true);
             G("G14", "待审核茶叶", "S01", "生态农品", 66, 0, 10, "C11", "C111", tag: 0);
+            // More greens, so the store home's 生态农品 list (10 goods a page) runs over one page.
+            var greens = new[] { "油菜苔", "空心菜", "菠菜", "茼蒿", "油麦菜", "苋菜", "芥菜", "红菜苔", "小白菜", "生菜" };
+            for (int i = 0; i < greens.Length; i++) G("G" + (15 + i), greens[i], "S01", "生态农品", 5 + i * 0.5, 40 - i * 4, 50, "C12", "C121");
+            // Comments on 新鲜菜心: two 5-star, one 4, one 3 and one 1 (as RateCmt stores them).
+            foreach (var (stars, text) in new[] { (5, "很新鲜"), (4, "还不错"), (3, "一般"), (1, "送到时已经蔫了"), (5, "会再买") })
+                Comments.Add(new EcDto { Id = NextId("C"), PId = "G02", Score = stars, Name = stars >= 4 ? "好评" : stars == 3 ? "中评" : "差评", Desc = text, Upt = DateTime.Today, SalerName = u1.Name });
 
             foreach (var ch in new[] { "生态农品", "团购专区", "爱心扶贫", "生活超市", "拜托啦冰箱", "农家土产", "团购预售", "限时秒杀", "特价商品", "品牌仓", "他乡特色" })
                 Catalogs.Add(new EcDto { Id = ch, Name = ch, PId = "" });
@@ -155,14 +167,15 @@ namespace TalroVia.Server
 
             for (int i = 1; i <= 3; i++) Ads.Add(new BaseDto { Id = "G0" + i, Code = "1", Name = "广告" + i, Desc = $"{BaseUrl}/upload/Img/Ec_Ad_{i}.jpg" });
 
-            EcDto Sp(string title, string tel, LbsPostion loc, params string[] shippers) => new EcDto
+            // Price = fee per parcel, Price0 = door pickup fee, PostPrice = fee per extra kg.
+            EcDto Sp(string title, string tel, LbsPostion loc, double fee, double door, double perKg, params string[] shippers) => new EcDto
             {
-                Id = NextId("P"), Title = title, Name = title, Code = tel, Qty = 3, Loc = loc,
+                Id = NextId("P"), Title = title, Name = title, Code = tel, Qty = 3, Loc = loc, Price = fee, Price0 = door, PostPrice = perKg,
                 Expresses = shippers.Select(s => new Ec_Express { ShipperCode = s, ShipperName = s }).ToList()
             };
-            ServicePoints.Add(Sp("汉寿城关服务点", "0736-2800001", Loc(111.970, 28.905, "汉寿县城关镇建设路2号"), "SF", "ZTO"));
-            ServicePoints.Add(Sp("汉寿东站服务点", "0736-2800002", Loc(111.995, 28.912, "汉寿县东站路6号"), "YTO", "ZTO"));
-            ServicePoints.Add(Sp("长沙五一服务点", "0731-8800003", Loc(112.98, 28.19, "长沙市五一路100号", "长沙市", "芙蓉区"), "SF"));
+            ServicePoints.Add(Sp("汉寿城关服务点", "0736-2800001", Loc(111.970, 28.905, "汉寿县城关镇建设路2号"), 10, 3, 2, "SF", "ZTO"));
+            ServicePoints.Add(Sp("汉寿东站服务点", "0736-2800002", Loc(111.995, 28.912, "汉寿县东站路6号"), 8, 5, 2, "YTO", "ZTO"));
+            ServicePoints.Add(Sp("长沙五一服务点", "0731-8800003", Loc(112.98, 28.19, "长沙市五一路100号", "长沙市", "芙蓉区"), 12, 4, 3, "SF"));
 
             FarmLand Farm(string name, LbsPostion loc, string tel) => new FarmLand
             {

@@ -27,6 +27,9 @@ namespace TalroVia.Tests
             Server = ServerHost.Start();
             Environment.SetEnvironmentVariable("TALROVIA_BASEURL", Server.BaseUrl);
             Environment.SetEnvironmentVariable("TALROVIA_KDAPIURL", Server.BaseUrl);
+            Environment.SetEnvironmentVariable("TALROVIA_WXPAYURL", Server.BaseUrl);
+            // A new process would make a new cart: the one of an app run before hears no messages any more.
+            ShoppingCart.Instance = new Lazy<ShoppingCart>(() => new ShoppingCart());
             Environment.SetEnvironmentVariable("TALROVIA_PROPS", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".props"));
             Screen = Phone.Start();
         }

@@ -185,7 +185,11 @@ namespace TalroVia.ViewModels
                 return tok;
             });
             if (errStr == null)
+            {
+                // The wallet came back unpaid: the order stays unpaid, to be paid again here or by 去付款.
+                await UIHelper.ShowToast(Application.Current.MainPage, "订单尚未支付", "支付未完成", ToastNotificationType.Warning);
                 return;
+            }
             if (errStr != "")
             {
                 await UIHelper.ShowToast(Application.Current.MainPage, errStr, "支付失败", ToastNotificationType.Error);

@@ -102,7 +102,8 @@ namespace TalroVia.ViewModels
 
         /// <summary>
         /// Asks the tracking API for the carriers of the typed number (6 characters or more); the
-        /// button shows once one is found. A reply for a number typed over meanwhile is dropped.
+        /// button shows once one is found. A reply for a number typed over meanwhile is dropped; an
+        /// emptied number shows the error text.
         /// </summary>
         public async void TextChangedHandler(string newCode)
         {
@@ -110,7 +111,7 @@ namespace TalroVia.ViewModels
             Shippers = null;
             Shipper = null;
             ShowBtn = false;
-            SetErr("");
+            SetErr(string.IsNullOrEmpty(newCode) ? "请输入快递单号并选择快递公司！" : "");
             NotifyShippers();
             if (string.IsNullOrEmpty(newCode) || newCode.Length < 6)
                 return;

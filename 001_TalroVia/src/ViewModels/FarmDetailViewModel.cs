@@ -163,6 +163,10 @@ namespace TalroVia.ViewModels
         protected override void OnDeactivate(bool close)
         {
             DependencyService.Get<IDataCollect>().OnPageEnd("FarmLandsView");
+            // A closed detail page no longer answers the login message; else it would take the next
+            // guest booking of another farm (and fail on its cleared SelectedItem).
+            if (close)
+                MessagingCenter.Unsubscribe<LoginViewModel, string>(this, LoginViewModel.FARM_LoginGoto);
             base.OnDeactivate(close);
         }
         protected override async Task<Tuple<bool, System.Collections.Generic.IEnumerable<FarmLand>>> GetDatas(int page, string resUrl = "api/{0}/{1}", string baseUrl = null, string token = null)

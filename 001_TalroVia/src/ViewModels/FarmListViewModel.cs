@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using AppClient;
@@ -28,6 +29,8 @@ namespace TalroVia.ViewModels
             get { return _province; }
             set
             {
+                // The picker writes its current item back when it is shown; the same one is no new choice.
+                if (value == _province) return;
                 _province = value;
                 NotifyOfPropertyChange(() => Province);
                 NotifyOfPropertyChange(() => CityDatas);
@@ -46,6 +49,7 @@ namespace TalroVia.ViewModels
             get { return _city; }
             set
             {
+                if (value == _city) return;
                 _city = value;
                 NotifyOfPropertyChange(() => City);
                 RefreshCmd.Execute(null);
@@ -67,8 +71,17 @@ namespace TalroVia.ViewModels
 
         async void LoadRegions()
         {
-            ProvinceDatas = await Region.GetAll();
+            var all = await Region.GetAll();
+            // Opens on the app's default region (湖南/常德, as EcHome's region picker); the choice is
+            // shown before the lists arrive, so the pickers keep it instead of taking their first item.
+            _province = all.FirstOrDefault(o => o.AreaName == "湖南");
+            _city = _province?.Children.FirstOrDefault(o => o.AreaName == "常德");
+            NotifyOfPropertyChange(() => Province);
+            NotifyOfPropertyChange(() => City);
+            NotifyOfPropertyChange(() => CityDatas);
+            ProvinceDatas = all;
             NotifyOfPropertyChange(() => ProvinceDatas);
+            RefreshCmd.Execute(null);
         }
 
         protected override async Task<Tuple<bool, IEnumerable<FarmLand>>> GetDatas(int page, string resUrl = "api/{0}/{1}", string baseUrl = null, string token = null)

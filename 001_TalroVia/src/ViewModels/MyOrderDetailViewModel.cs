@@ -34,8 +34,22 @@ namespace TalroVia.ViewModels
                 // The setter notifies so the bound view refreshes when the order is assigned after
                 // navigation.
                 base.NotifyOfPropertyChange(() => this.Data);
+                base.NotifyOfPropertyChange(() => this.CanPick);
+                base.NotifyOfPropertyChange(() => this.CanDeliver);
             }
         }
+
+        /// <summary>
+        /// The courier's steps follow the status flags: pickup once paid, then receivers, surcharge
+        /// and delivery until delivered.
+        /// </summary>
+        public bool CanPick => Data != null && Data.Status.HasFlag(OrderStatus.Paied) && !Data.Status.HasFlag(OrderStatus.Picked);
+        public bool CanDeliver => Data != null && Data.Status.HasFlag(OrderStatus.Picked) && !Data.Status.HasFlag(OrderStatus.Deliveried);
+
+        public ICommand ConfirmCmd { get; }
+        public ICommand ReceiverCmd { get; }
+        public ICommand RequestDPriceCmd { get; }
+
         public ICommand ShowTracesCmd { get; }
 
         public ICommand GoTracesCmd { get;  }
@@ -44,6 +58,23 @@ namespace TalroVia.ViewModels
         {
             this.container = container;
             NS = ns;
+
+            ConfirmCmd = new Command(() =>
+            {
+                var vm = IoC.Get<ConfirmByPswViewModel>();
+                vm.SendOrder = Data;
+                vm.ConfirmType = CanPick ? 1 : 2;
+                vm.Psw = "";
+                PopupHelper.PopupAsync(vm);
+            });
+            ReceiverCmd = new Command(() => PopupHelper.PopupAsync(new ReceiverViewModel() { SendOrder = Data, OrderType = 2 }));
+            RequestDPriceCmd = new Command(() =>
+            {
+                var vm = IoC.Get<RequestDPriceViewModel>();
+                vm.SendOrder = Data;
+                vm.ActionType = 1;
+                PopupHelper.PopupAsync(vm);
+            });
 
             this.ShowTracesCmd = new Command(new System.Action<object>((o) =>
             {
@@ -104,12 +135,19 @@ namespace TalroVia.ViewModels
         protected override void OnActivate()
         {
             DependencyService.Get<IDataCollect>(DependencyFetchTarget.GlobalInstance).OnPageStart("MyOrderDetailView");
+            // Back to the list, which reloads on the same messages.
+            MessagingCenter.Subscribe<ConfirmByPswViewModel, Order>(this, ConfirmByPswViewModel.Refresh_MESSAGE_KEY, (s, p) => NS.GoBackAsync());
+            MessagingCenter.Subscribe<ReceiverViewModel, Order>(this, ReceiverViewModel.Refresh_MESSAGE_KEY, (s, p) => NS.GoBackAsync());
+            MessagingCenter.Subscribe<RequestDPriceViewModel, Order>(this, RequestDPriceViewModel.Refresh_MESSAGE_KEY, (s, p) => NS.GoBackAsync());
             base.OnActivate();
         }
 
         protected override void OnDeactivate(bool close)
         {
             DependencyService.Get<IDataCollect>(DependencyFetchTarget.GlobalInstance).OnPageEnd("MyOrderDetailView");
+            MessagingCenter.Unsubscribe<ConfirmByPswViewModel, Order>(this, ConfirmByPswViewModel.Refresh_MESSAGE_KEY);
+            MessagingCenter.Unsubscribe<ReceiverViewModel, Order>(this, ReceiverViewModel.Refresh_MESSAGE_KEY);
+            MessagingCenter.Unsubscribe<RequestDPriceViewModel, Order>(this, RequestDPriceViewModel.Refresh_MESSAGE_KEY);
             base.OnDeactivate(close);
         }
     }

@@ -47,7 +47,7 @@ namespace TalroVia.ViewModels
             }
         }
         /// <summary>
-        /// Only ListB and ListC are ever created; ListA stays null and is not part of SubVMs.
+        /// Unpaid orders (step 0), whose button is 去付款; last in SubVMs so ListC keeps index 1.
         /// </summary>
         SellerMyOrderListViewModel ListA = null;
 
@@ -97,7 +97,8 @@ namespace TalroVia.ViewModels
                     Step2 = 6,
                     Title = "已完成"
                 };
-                SubVMs = new List<SellerMyOrderListViewModel> { ListB, ListC };
+                ListA = new SellerMyOrderListViewModel() { Role = "buy", Step1 = 0, Step2 = 0, Title = "待付款" };
+                SubVMs = new List<SellerMyOrderListViewModel> { ListB, ListC, ListA };
                 NotifyOfPropertyChange(() => SubVMs);
             }
             else
@@ -115,7 +116,7 @@ namespace TalroVia.ViewModels
         protected override void OnActivate()
         {
             LoadSubVMs();
-            DependencyService.Get<IDataCollect>().OnPageEnd("OrderListView");
+            DependencyService.Get<IDataCollect>().OnPageStart("OrderListView");
             base.OnActivate();
             // The subscription is registered again on every activation; the preceding unsubscribe
             // keeps this to a single handler.

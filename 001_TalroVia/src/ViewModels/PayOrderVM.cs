@@ -93,7 +93,7 @@ namespace TalroVia.ViewModels
         public double ShareMoney => -Math.Round(App.CurApp.ShareRate * BaseAmount / 100, 2);
         public int LeftShareCount => new[] { App.CurApp.WXShareFlag, App.CurApp.QQShareFlag, App.CurApp.WeiBoShareFlag }.Count(f => !f);
 
-        public double Amount => BaseAmount + OtherAmount + ShareMoney + (UseScore ? ScoreMoney : 0);
+        public double Amount => Math.Round(BaseAmount + OtherAmount + ShareMoney + (UseScore ? ScoreMoney : 0), 2);
 
         public bool CanPay => Amount > 0;
 

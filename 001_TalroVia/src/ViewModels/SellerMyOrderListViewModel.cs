@@ -198,6 +198,8 @@ namespace TalroVia.ViewModels
 
         public void goGoodsDetail(EcDto data)
         {
+            // The cart subscribes to GoGoodsDetail; it is made on first use, which may not have come yet.
+            _ = ShoppingCart.Instance.Value;
             MessagingCenter.Send(this, "GoGoodsDetail", data);
         }
 

@@ -22,8 +22,8 @@ namespace TalroVia.ViewModels
 
     public class Shipper
     {
-        public string ShipperCode;
-        public string ShipperName;
+        public string ShipperCode { get; set; }
+        public string ShipperName { get; set; }
     }
 
     /// <summary>

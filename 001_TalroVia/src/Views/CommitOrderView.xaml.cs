@@ -13,6 +13,7 @@ namespace TalroVia.Views
 		public CommitOrderView()
 		{
 			InitializeComponent();
+			skus.ItemTemplate = new DataTemplate(new OrderItemTemplate().LoadDataTemplate);
 
 		}
 

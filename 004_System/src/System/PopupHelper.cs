@@ -14,7 +14,8 @@ namespace System
     {
         /// <summary>
         /// The view model is activated before the popup shows, and closed (then onClosed runs)
-        /// when the popup is removed.
+        /// when the popup is removed; the closed page lets go of it, so a view model shown again
+        /// is bound to its new page alone.
         /// </summary>
         public static async Task PopupAsync<TVM>(TVM vm, Action onClosed = null, bool flag = false)
         {
@@ -25,6 +26,9 @@ namespace System
             {
                 page.Disappearing -= closed;
                 await ScreenExtensions.TryDeactivateAsync(vm, true);
+                // Afterwards: letting go resets the page's two-way pickers into the view model,
+                // and an OK callback running after the close still reads the choice.
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => page.BindingContext = null);
                 onClosed?.Invoke();
             };
             page.Disappearing += closed;

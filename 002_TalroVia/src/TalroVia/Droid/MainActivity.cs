@@ -138,7 +138,7 @@ namespace TalroVia.Droid
             {
                 Task.Run(async () =>
                 {
-                    var rxml = HttpClientHelper.PostXmlResponse("https://api.mch.weixin.qq.com/pay/orderquery", CreateOrderQueryXml());
+                    var rxml = HttpClientHelper.PostXmlResponse(MyWXPay.ApiUrl + "/pay/orderquery", CreateOrderQueryXml());
                     var backdic = GetInfoFromXml(rxml);
                     // Only a query that itself succeeded, with any trade state other than SUCCESS,
                     // sets wxpayCode to -1. Any other reply leaves wxpayCode unchanged.

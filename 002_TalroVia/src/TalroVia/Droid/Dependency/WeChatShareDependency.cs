@@ -13,6 +13,12 @@ namespace TalroVia.Droid.Dependency
     /// </summary>
     public class WeChatShareDependency : IWeChatShare
     {
+        /// <summary>
+        /// Scene of the last share sent (0 chat, 1 Moments); WeChat's answer does not name it, so
+        /// WXEntryActivity reads it here.
+        /// </summary>
+        internal static int LastScene;
+
         public EShareStatus SendMessage(string appid, string title, string description, string icon, int scene, string url)
         {
             if (!MainActivity.activityInstance.IsWeChatInstalled())
@@ -43,6 +49,7 @@ namespace TalroVia.Droid.Dependency
                 req.Transaction = BuildTransaction("webpage");
                 req.Message = msg;
                 req.Scene = scene;
+                LastScene = scene;
                 // SendReq only reports whether the request was handed to WeChat, not whether the
                 // user went on to share.
                 bool success = api.SendReq(req);

@@ -20,7 +20,14 @@ namespace TalroVia.Droid.WXPay
     /// </summary>
     public class MyWXPay
     {
-        const string UnifiedOrderUrl = "https://api.mch.weixin.qq.com/pay/unifiedorder";
+        /// <summary>
+        /// WeChat Pay's merchant API; TALROVIA_WXPAYURL points it at a stand-in.
+        /// </summary>
+        public static string ApiUrl
+        {
+            get { return Environment.GetEnvironmentVariable("TALROVIA_WXPAYURL") ?? "https://api.mch.weixin.qq.com"; }
+        }
+        static string UnifiedOrderUrl => ApiUrl + "/pay/unifiedorder";
         Context context;
 
         /// <summary>
