@@ -67,13 +67,25 @@ namespace Android.Host
                 if (l.Name == "HttpHandlerDiagnosticListener")
                     l.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
                     {
-                        if (e.Key == "System.Net.Http.Request") Interlocked.Increment(ref requests);
-                        else if (e.Key == "System.Net.Http.Response") Interlocked.Decrement(ref requests);
+                        object Get(string name) => e.Value?.GetType().GetProperty(name)?.GetValue(e.Value);
+                        if (!(Get("LoggingRequestId") is Guid id))
+                            return;
+                        if (e.Key == "System.Net.Http.Request")
+                            requests[id] = (((System.Net.Http.HttpRequestMessage)Get("Request")).RequestUri, Stopwatch.StartNew());
+                        else if (e.Key == "System.Net.Http.Response")
+                            requests.TryRemove(id, out _);
                     }), name => name == "System.Net.Http.Request" || name == "System.Net.Http.Response");
             }));
         }
 
-        static int requests;
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<Guid, (Uri uri, Stopwatch age)> requests = new System.Collections.Concurrent.ConcurrentDictionary<Guid, (Uri, Stopwatch)>();
+
+        /// <summary>A request of this app to its server is out (one of an app started before in this process is not).</summary>
+        static bool Requesting()
+        {
+            var server = System.Environment.GetEnvironmentVariable("TALROVIA_BASEURL");
+            return server != null && requests.Values.Any(r => r.age.ElapsedMilliseconds < 10000 && r.uri.GetLeftPart(UriPartial.Authority) == new Uri(server).GetLeftPart(UriPartial.Authority));
+        }
 
         class Observer<T> : IObserver<T>
         {
@@ -182,7 +194,7 @@ namespace Android.Host
                 bool busy;
                 try
                 {
-                    busy = Looper.MainLooper.RunPending() > 0 | Render() | Volatile.Read(ref requests) > 0;
+                    busy = Looper.MainLooper.RunPending() > 0 | Render() | Requesting();
                 }
                 catch (Exception e)
                 {

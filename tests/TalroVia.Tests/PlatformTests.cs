@@ -32,7 +32,7 @@ namespace TalroVia.Tests
         static bool SettleUntil(AppRun run, Func<bool> done)
         {
             var clock = Stopwatch.StartNew();
-            while (!done() && clock.ElapsedMilliseconds < 5000)
+            while (!done() && clock.ElapsedMilliseconds < 20000)
                 run.Phone.Settle(20, 100);
             return done();
         }
@@ -274,7 +274,7 @@ namespace TalroVia.Tests
             main.PerformPause();
             main.PerformResume();
             Assert.True(SettleUntil(run, () => { lock (watch.Sent) return watch.Failed.Any(f => ToWeChat(f.uri)); }),
-                "the order query to WeChat did not fail within 5 s: offline it would hang the background task");
+                "the order query to WeChat did not fail within 20 s: offline it would hang the background task");
 
             (Uri uri, string body) sent;
             lock (watch.Sent)

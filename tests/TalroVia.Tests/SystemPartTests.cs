@@ -56,23 +56,12 @@ namespace TalroVia.Tests
             public ICommand Cmd(Action<object> execute) => GetCmd(execute);
         }
 
-        class ToastLog : IToastNotificator
-        {
-            public readonly List<string> Shown = new List<string>();
-
-            public Task<bool> Notify(ToastNotificationType type, string title, string description, TimeSpan duration)
-            {
-                lock (Shown) Shown.Add(title + ": " + description);
-                return Task.FromResult(true);
-            }
-        }
-
         [Fact]
         public async Task CommandIsBusyWhileItRunsAndItsErrorBecomesAToast()
         {
             Forms.Init(null, null);
-            var toasts = new ToastLog();
-            DependencyService.RegisterSingleton<IToastNotificator>(toasts);
+            // The device's toasts, as MainActivity registers them.
+            DependencyService.Register<ToastNotificatorImplementation>();
             var vm = new BusyVM();
             var busyInside = false;
 
@@ -81,7 +70,7 @@ namespace TalroVia.Tests
 
             Assert.True(busyInside);
             Assert.False(vm.IsBusy);
-            Assert.Contains("出错啦,请稍后重试: 库存不足", toasts.Shown);
+            Assert.Contains("出错啦,请稍后重试: 库存不足", ToastNotificatorImplementation.Shown);
         }
 
         [Fact]
