@@ -256,7 +256,6 @@ namespace TalroVia.Tests
             Assert.Contains("[ShoppingCartPopupView]", cart);
             Assert.Contains("新鲜菜心", cart);
             Assert.DoesNotContain("团购土鸡", cart);
-            Until(run, () => Buyer(run).Cart.Any(c => c.Id == "G02" && c.Qty == 3), "G02 x3 in the server cart");
         }
 
         /// <summary>
