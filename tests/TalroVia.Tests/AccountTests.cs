@@ -139,7 +139,7 @@ namespace TalroVia.Tests
         {
             using var run = new AppRun();
             OpenLogin(run);
-            LogIn(run, "123456", "登录", "我的信息");
+            Assert.DoesNotContain("我的交易", LogIn(run, "123456", "登录", "我的信息"));     // the buyer has no shop
             var token = TalroVia.App.CurApp.Token;
             Assert.Contains("您确定要退出吗？", run.Tap("退出登录"));
             run.Tap("取消");

@@ -52,14 +52,12 @@ namespace TalroVia.Tests
             return run.Screen;
         }
 
-        /// <summary>
-        /// Nothing on screen opens 我的交易 (see notes/issue-9.md): the shop owner logs in and the list is
-        /// opened with the app's own navigation call, the one SellerOrderListViewModel itself makes.
-        /// </summary>
+        /// <summary>The shop owner logs in from 我的, whose 我的交易 row shows once the shop is known, and opens it.</summary>
         static void OpenSellerOrders(AppRun run)
         {
             run.Login("13900000000");
-            IoC.Get<INavigationService>().NavigateToViewModelAsync<SellerOrderListViewModel>();
+            Until(run, "我的交易");
+            run.Tap("我的交易");
             Until(run, "订单号");
         }
 

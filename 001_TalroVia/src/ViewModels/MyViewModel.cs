@@ -39,6 +39,7 @@ namespace TalroVia.ViewModels
         public ICommand GoSettingCmd { get; }
         public ICommand EditPwdCmd { get; }
         public ICommand MyFarmsCmd { get; }
+        public ICommand SellerOrderCmd { get; }
 
         public bool IsCheckVersion { get; set; } = Device.OS == TargetPlatform.Android;
         public bool IsNotPoster { get; set; } = true;
@@ -194,6 +195,7 @@ namespace TalroVia.ViewModels
                     }
                 }
             });
+            SellerOrderCmd = new Command(async () => await ns.NavigateToViewModelAsync<SellerOrderListViewModel>());
             EditPwdCmd = new Command((o) => //用户修改密码
             {
                 DependencyService.Get<IDataCollect>().OnEvent("EditPSW");
@@ -298,9 +300,7 @@ namespace TalroVia.ViewModels
                     // returns an error, NoShop keeps its last value.
                     if (!string.IsNullOrEmpty(App.CurApp.MyShop.Name)) NoShop = false;
                     else NoShop = true;
-                    // Unlike the account values, this notification is not marshalled to the UI
-                    // thread.
-                    NotifyOfPropertyChange(() => NoShop);
+                    Device.BeginInvokeOnMainThread(() => NotifyOfPropertyChange(() => NoShop));
                 }
             });
         }
