@@ -189,7 +189,8 @@ namespace TalroVia
         public int ReturnFlag { get; set; }
 
         /// <summary>
-        /// Called by the login page after it has closed; resumes the job GotoFlag names.
+        /// Called by the login page after it has closed; resumes the job GotoFlag names, else shows the
+        /// root tabs when the login page was the only page.
         /// </summary>
         public async Task LoginGoto(LoginViewModel vm)
         {
@@ -208,6 +209,11 @@ namespace TalroVia
                     GotoFlag = 0;
                     ReturnFlag = 0;
                     MessagingCenter.Send<LoginViewModel, string>(vm, LoginViewModel.FARM_LoginGoto, returnFlag.ToString());
+                    break;
+                default:
+                    // After 退出 the login page was the only page, so nothing was popped: the root tabs come back.
+                    if (MainPage.Navigation.NavigationStack.Count == 1 && MainPage.Navigation.NavigationStack[0] is LoginView)
+                        await ShowRootView<RootView>();
                     break;
             }
         }

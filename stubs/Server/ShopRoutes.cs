@@ -24,6 +24,9 @@ namespace TalroVia.Server
             TakeScore(u, o.Score, PointTypes.EcOrder, "订单抵扣 " + o.PId);
         }
 
+        /// <summary>An order's price: its lines and delivery fee, less the points' worth and the share discount (rate %).</summary>
+        static double EcPrice(Store s, double sub, double fee, int score, int rate) => Math.Max(0, Math.Round(sub + fee - score * s.ScoreRate - Math.Round(sub * rate / 100.0, 2), 2));
+
         static void MapShop(WebApplication app, Store s)
         {
             R(app, s, "/api/sku/GetList", q =>
@@ -100,7 +103,7 @@ namespace TalroVia.Server
                     {
                         Id = s.NextId("E"), PId = DateTime.Now.ToString("yyMMddHHmmss") + s.Digits(3), Title = shop.Code, Code = shop.Code, SalerName = shop.Name, CsTel = shop.Tel,
                         Name = addr.Name, Tel = addr.Code, Loc = addr.Loc, Desc = b.Desc, Tag = 0, Upt = DateTime.Now, N = outLines.Sum(l => l.Qty), Price0 = fee, Score = score,
-                        Price = Math.Max(0, Math.Round(sub + fee - score * s.ScoreRate - Math.Round(sub * rate / 100.0, 2), 2)), ShareRate = rate,
+                        Price = EcPrice(s, sub, fee, score, rate), ShareRate = rate,
                         IsFarmProduct = outLines.Any(l => l.IsFarmProduct), IsGroupSales = outLines.Any(l => l.IsGroupSales), Expresses = new List<Ec_Express>(),
                         Data = new Dictionary<string, byte[]> { [shop.Code] = PbfHelper.Serialize(outLines) }
                     };
@@ -114,10 +117,21 @@ namespace TalroVia.Server
             });
             R(app, s, O + "ReGoMyPay", q =>
             {
-                var os = MyEcOrders(q, q.Obj<BaseDto>().Id);
+                var b = q.Obj<EcDto>();
+                var os = MyEcOrders(q, b.Id);
                 if (os.Any(o => o.Tag != 0)) throw new Err("订单已支付");
-                PayFromBalance(q.Me, os.Sum(o => o.Price), os.Sum(o => o.Score), PointTypes.EcOrder, "订单支付 " + string.Join(",", os.Select(o => o.PId)));
-                os.ForEach(o => o.Tag = 1);
+                // The points and share discount chosen on the page apply as they do at Add.
+                int rate = Math.Min(Math.Max(b.ShareRate, 0), q.Me.ShareRate), scoreLeft = b.Score;
+                double Sub(EcDto o) => o.Details.Sum(l => l.Price * l.Qty);
+                double all = os.Sum(Sub);
+                var terms = os.Select(o =>
+                {
+                    int score = o == os.Last() ? scoreLeft : (int)Math.Round(b.Score * Sub(o) / all);
+                    scoreLeft -= score;
+                    return (o, score, price: EcPrice(s, Sub(o), o.Price0, score, rate));
+                }).ToList();
+                PayFromBalance(q.Me, terms.Sum(t => t.price), b.Score, PointTypes.EcOrder, "订单支付 " + string.Join(",", os.Select(o => o.PId)));
+                terms.ForEach(t => { t.o.Score = t.score; t.o.ShareRate = rate; t.o.Price = t.price; t.o.Tag = 1; });
                 return T;
             });
             Func<Q, object> rego = q =>

@@ -166,6 +166,8 @@ namespace TalroVia.Tests
             Assert.Contains("[LoginView]", run.Tap("确定"));
             Assert.Single(Application.Current.MainPage.Navigation.NavigationStack);
             Assert.Null(TalroVia.App.CurApp.Token);
+            LogIn(run, "123456", "登录", "[RootView]");     // the root tabs come back in place of the login page
+            Assert.IsType<TalroVia.Views.RootView>(Application.Current.MainPage.Navigation.NavigationStack.Single());
         }
     }
 }

@@ -230,11 +230,12 @@ namespace TalroVia.Tests
             Until(run, "[CommitOrderView]");
             Assert.Contains("有机大米5kg", run.Screen);
             Assert.Contains("订单金额：￥67.9", run.Screen);
+            Assert.Contains("订单金额：￥57.9", run.Tap("switch"));     // 积分抵扣: 1000 points are worth ￥10
             run.Tap("余额支付");
             run.Tap("提交");
             Until(run, () => Toasted("下达订单成功"), "the paid order");
-            Assert.Equal(1, o.Tag);
-            Assert.Equal(500 - 67.9, Buyer(run).Balance, 2);
+            Assert.Equal((1, 57.9, 1000), (o.Tag, o.Price, o.Score));
+            Assert.Equal((500 - 57.9, 0), (Buyer(run).Balance, Buyer(run).Points));
             Assert.Single(run.Store.EcOrders);
         }
 

@@ -203,6 +203,7 @@ namespace TalroVia.Tests
         {
             using var run = new AppRun();
             var r = Parcel(run.Store, OrderStatus.Paied | OrderStatus.Geted | OrderStatus.Picked, UserOf(run.Store, Courier));
+            r.Order.PayType = 0;     // one popup serves every order: the courier's opening takes WeChat, the sender's must show its own
             OpenCourierOrders(run, Courier);
             Until(run, r.Order.OrderNO);
             run.Tap(r.Order.OrderNO);
@@ -215,11 +216,15 @@ namespace TalroVia.Tests
             Assert.Contains("差价总额：￥19", run.Screen);
             run.Tap("请求");
             Assert.Equal((19.0, 0), (r.Order.TotalDPrice, r.Order.DPricePayFlag));
+            r.Order.PayType = 1;     // the sender's own order pays by balance
 
             OpenCourierOrders(run, "13800000000");
             Assert.Contains("偏远加价:￥5", Until(run, r.Order.OrderNO));
+            run.Do("pull 1");     // the rows the courier's login loaded are fetched again
+            Until(run, r.Order.OrderNO);
             run.Tap("补差价");
             Assert.Contains("差价总额：￥19", run.Screen);
+            Assert.Contains("● 余额支付", Until(run, "(尚有余额500)"));     // the order's pay type, taken on opening
             run.Tap("支付差价");
             Assert.Equal(1, r.Order.DPricePayFlag);
             Assert.Equal(481, UserOf(run.Store, "13800000000").Balance, 6);

@@ -557,6 +557,9 @@ namespace TalroVia.ViewModels
             // taken afresh each time the popup opens.
             api = new AppClient.ApiBase(App.CurApp.baseUrl, App.CurApp.Token);
             PayType = PayTypes.FirstOrDefault(MatchesOrderPayType);
+            // The popup is bound before it is activated, so the bound page must hear of the choice.
+            NotifyOfPropertyChange(() => PayType);
+            NotifyOfPropertyChange(() => IsLocal);
             LoadPlatBalance();
             base.OnActivate();
         }
