@@ -11,4 +11,5 @@ server=$!
 trap 'kill $server 2>/dev/null' EXIT
 until curl -s -o /dev/null "http://127.0.0.1:$port/"; do sleep 0.2; done
 export TALROVIA_BASEURL="http://127.0.0.1:$port" TALROVIA_KDAPIURL="http://127.0.0.1:$port" TALROVIA_WXPAYURL="http://127.0.0.1:$port"
+export TALROVIA_APKURL="http://127.0.0.1:$port/download/app.apk"
 dotnet stubs/Android.Host/bin/Debug/net10.0/Android.Host.dll

@@ -3,6 +3,8 @@
 // ActivityThread reports on the main thread.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
@@ -322,8 +324,8 @@ namespace Android.Content.PM
     }
 
     /// <summary>
-    /// The installed app is described by its AndroidManifest.xml (packed as an embedded resource).
-    /// Every other app counts as installed unless it is in Missing.
+    /// The installed app is described by its AndroidManifest.xml (packed as an embedded resource) and
+    /// signed with OwnCert. Every other app counts as installed unless it is in Missing.
     /// </summary>
     public class PackageManager : Java.Lang.Object
     {
@@ -337,6 +339,11 @@ namespace Android.Content.PM
         /// <summary>Packages that are not installed (a test marks an app missing here).</summary>
         public static readonly HashSet<string> Missing = new HashSet<string>();
 
+        /// <summary>The certificate the installed app is signed with.</summary>
+        internal const string OwnCert = "CN=TalroVia release";
+
+        static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
+
         static PackageInfo own;
 
         internal static PackageInfo Own
@@ -346,16 +353,20 @@ namespace Android.Content.PM
                 if (own != null)
                     return own;
                 var manifest = Context.AppResource("AndroidManifest.xml")?.Root;
-                XNamespace android = "http://schemas.android.com/apk/res/android";
                 if (manifest != null)
-                    own = new PackageInfo
-                    {
-                        PackageName = (string)manifest.Attribute("package"),
-                        VersionCode = (int?)manifest.Attribute(android + "versionCode") ?? 0
-                    };
+                {
+                    own = Read(manifest);
+                    own.Signatures.Add(new Signature(System.Text.Encoding.UTF8.GetBytes(OwnCert)));
+                }
                 return own;
             }
         }
+
+        static PackageInfo Read(XElement manifest) => new PackageInfo
+        {
+            PackageName = (string)manifest.Attribute("package"),
+            VersionCode = (int?)manifest.Attribute(android + "versionCode") ?? 0
+        };
 
         internal static bool IsInstalled(string packageName) => !Missing.Contains(packageName);
 
@@ -366,10 +377,30 @@ namespace Android.Content.PM
             return packageName == Own?.PackageName ? Own : new PackageInfo { PackageName = packageName, VersionCode = 1 };
         }
 
-        /// <summary>Null: this stand-in reads no APK file, so none is taken for a valid package.</summary>
+        /// <summary>
+        /// The package in an APK file (a zip): name and version from its AndroidManifest.xml, a signature
+        /// from each META-INF/*.RSA certificate; null when the file is missing or no such package.
+        /// </summary>
         public PackageInfo GetPackageArchiveInfo(string archiveFilePath, PackageInfoFlags flags)
         {
-            return null;
+            try
+            {
+                using (var zip = ZipFile.OpenRead(archiveFilePath))
+                {
+                    var info = Read(XDocument.Load(zip.GetEntry("AndroidManifest.xml").Open()).Root);
+                    foreach (var cert in zip.Entries.Where(e => e.FullName.StartsWith("META-INF/") && e.FullName.EndsWith(".RSA")))
+                        using (var bytes = new MemoryStream())
+                        {
+                            cert.Open().CopyTo(bytes);
+                            info.Signatures.Add(new Signature(bytes.ToArray()));
+                        }
+                    return info;
+                }
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
     }
 }

@@ -29,6 +29,7 @@ namespace TalroVia.Server
         public string BaseUrl;
         public int VersionCode = 2, CartMax = 20;
         public double ScoreRate = 0.01;
+        public string ApkPackage = "com.galvador.bt", ApkCert = "CN=TalroVia release";   // the new version's package and its signer
         public List<User> Users = new();
         public Dictionary<string, User> Tokens = new();
         public Dictionary<string, User> Binds = new();   // "type:openid"

@@ -28,6 +28,7 @@ namespace TalroVia.Tests
             Environment.SetEnvironmentVariable("TALROVIA_BASEURL", Server.BaseUrl);
             Environment.SetEnvironmentVariable("TALROVIA_KDAPIURL", Server.BaseUrl);
             Environment.SetEnvironmentVariable("TALROVIA_WXPAYURL", Server.BaseUrl);
+            Environment.SetEnvironmentVariable("TALROVIA_APKURL", Server.BaseUrl + "/download/app.apk");
             // A new process would make a new cart: the one of an app run before hears no messages any more.
             ShoppingCart.Instance = new Lazy<ShoppingCart>(() => new ShoppingCart());
             Environment.SetEnvironmentVariable("TALROVIA_PROPS", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".props"));

@@ -255,6 +255,19 @@ namespace TalroVia.Tests
         static bool ToWeChat(Uri uri) => uri.Host == "api.mch.weixin.qq.com";
 
         [Fact]
+        public void An_update_signed_with_another_key_is_deleted_and_not_installed()
+        {
+            using var run = new AppRun();
+            run.Store.ApkCert = "CN=Someone else";
+            WalletTests.Login(run);
+            using var watch = new HttpWatch();
+            Assert.DoesNotContain("opened:", run.Tap("检查更新"));
+            lock (watch.Sent)
+                Assert.Contains(watch.Sent, s => s.uri.AbsolutePath == "/download/app.apk");
+            Assert.False(File.Exists(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath + "/app.apk"));
+        }
+
+        [Fact]
         public void Resuming_with_a_WeChat_order_posts_the_signed_order_query_which_fails_fast_offline()
         {
             using var run = new AppRun();

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Caliburn.Micro;
 using Com.Umeng.Analytics;
@@ -100,14 +101,16 @@ namespace TalroVia.Tests
         }
 
         [Fact]
-        public void Check_for_update_opens_the_upgrade_popup_only_for_a_newer_version()
+        public void Check_for_update_downloads_and_opens_the_installer_only_for_a_newer_version()
         {
             using var run = new AppRun();
             Login(run);
             lock (MobclickAgent.Events)
                 MobclickAgent.Events.Clear();
-            run.Tap("检查更新");
-            // The download address is outside this machine: the download fails, the popup closes.
+            // The popup downloads the server's package, closes, and the installer opens on the file.
+            var apk = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath + "/app.apk";
+            Assert.Contains("opened: android.intent.action.VIEW file://" + apk + " application/vnd.android.package-archive", run.Tap("检查更新"));
+            Assert.True(File.Exists(apk));
             lock (MobclickAgent.Events)
                 Assert.Contains("page-end UpgradeView", MobclickAgent.Events);
             Assert.Empty(PopupNavigation.PopupStack);

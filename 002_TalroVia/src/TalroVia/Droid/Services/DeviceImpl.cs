@@ -33,6 +33,14 @@ namespace TalroVia.Droid.Services
     /// </summary>
     public class DeviceImpl : IDevice
     {
+        /// <summary>
+        /// The update package's address; TALROVIA_APKURL points it at a stand-in.
+        /// </summary>
+        static string ApkUrl
+        {
+            get { return System.Environment.GetEnvironmentVariable("TALROVIA_APKURL") ?? "http://app-download.example/download/app.apk"; }
+        }
+
         public Size GetImageSize(byte[] imageData)
         {
             // DecodeByteArray returns null for data it cannot decode, and in that case reading
@@ -133,7 +141,7 @@ namespace TalroVia.Droid.Services
             };
 
             await DownloadHelper.DownloadFileTask(DownloadHelper.BuilderWebClient(progress),
-                filePath, "http://app-download.example/download/app.apk");
+                filePath, ApkUrl);
             // This pops the top popup, so it assumes the download popup is still the topmost one
             // when the download ends.
             await PopupNavigation.PopAsync();
