@@ -126,9 +126,10 @@ namespace TalroVia.Server
                 double all = os.Sum(Sub);
                 var terms = os.Select(o =>
                 {
-                    int score = o == os.Last() ? scoreLeft : (int)Math.Round(b.Score * Sub(o) / all);
+                    double sub = Sub(o);
+                    int score = o == os.Last() ? scoreLeft : (int)Math.Round(b.Score * sub / all);
                     scoreLeft -= score;
-                    return (o, score, price: EcPrice(s, Sub(o), o.Price0, score, rate));
+                    return (o, score, price: EcPrice(s, sub, o.Price0, score, rate));
                 }).ToList();
                 PayFromBalance(q.Me, terms.Sum(t => t.price), b.Score, PointTypes.EcOrder, "订单支付 " + string.Join(",", os.Select(o => o.PId)));
                 terms.ForEach(t => { t.o.Score = t.score; t.o.ShareRate = rate; t.o.Price = t.price; t.o.Tag = 1; });
