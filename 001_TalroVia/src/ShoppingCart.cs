@@ -372,7 +372,7 @@ namespace TalroVia
                     shop.Data.Price = shop.Data.Price0;
                     // A first estimate from the list price; T_PropertyChanged below rebuilds it
                     // from the amounts actually charged.
-                    shop.Data.Qty -= (int)data.Price * data.Qty;
+                    shop.Data.Qty -= (int)(data.Price * data.Qty);
                     if (shop.Data.Qty <= 0)
                     {
                         shop.Data.Qty = 0;
@@ -407,7 +407,7 @@ namespace TalroVia
                     // Qty 10 with fee Price0. Anything at or below zero means delivery is free.
                     shop.Qty = (int)shop.FreePost;
 
-                    shop.Qty -= (int)data.Price * data.Qty;
+                    shop.Qty -= (int)(data.Price * data.Qty);
                     if (shop.Qty <= 0)
                     {
                         shop.Qty = 0;
@@ -430,7 +430,7 @@ namespace TalroVia
 
                 // The server is told only when signed in and only about entries not already in
                 // MyCarts. Entries loaded from MyCarts below are skipped by this test, so they are
-                // not posted back.
+                // not posted back. The rows are merged on the main thread, as they are bound.
                 if (!string.IsNullOrEmpty(App.CurApp.Token) && (App.CurApp.MyCarts == null || App.CurApp.MyCarts != null && !App.CurApp.MyCarts.Contains(data)))
                 {
                     System.Threading.Tasks.Task.Run(async () =>
@@ -449,11 +449,14 @@ namespace TalroVia
                             {
                                 App.CurApp.MyCarts = res.Item2;
                                 GetedFromServer = true;
-                                foreach (var mycard in App.CurApp.MyCarts)
+                                Device.BeginInvokeOnMainThread(() =>
                                 {
-                                    if (mycard.Id != data.Id)
-                                        if (!AddToCart(mycard, 1)) break;
-                                }
+                                    foreach (var mycard in App.CurApp.MyCarts)
+                                    {
+                                        if (mycard.Id != data.Id)
+                                            if (!AddToCart(mycard, 1)) break;
+                                    }
+                                });
                             }
                         }
                     });

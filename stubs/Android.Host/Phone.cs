@@ -288,10 +288,10 @@ namespace Android.Host
                 Close(dialogs[0], dialogs[0].Cancel);
                 return;
             }
-            var popups = PopupNavigation.PopupStack;
+            var popups = PopupNavigation.PopupStack.Where(p => p.IsVisible).ToList();
             if (popups.Count > 0)
             {
-                // No popup of the app handles back itself.
+                // No popup of the app handles back itself; a hidden one is not in front.
                 PopupNavigation.RemovePageAsync(popups[popups.Count - 1]);
                 return;
             }

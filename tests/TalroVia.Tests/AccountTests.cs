@@ -124,6 +124,7 @@ namespace TalroVia.Tests
             using var run = new AppRun();
             OpenLogin(run);
             LogIn(run, "123456", "登录", "我的信息");
+            var log = run.ServerLog();
             run.Tap("修改密码");
             run.Type("原密码", "111111");
             run.Type("新密码", "654321");
@@ -132,6 +133,7 @@ namespace TalroVia.Tests
             Assert.Contains("[LoginView]", Tap(run, "确定修改", "toast: 您的密码已成功修改"));
             LogIn(run, "123456", "登录", "登录失败");
             LogIn(run, "654321", "登录", "[EditPwdView]");
+            Assert.Contains("POST /api/Account/ChangeMyPwd -> 200", log());   // the passwords are not in the logged URL
         }
 
         [Fact]

@@ -37,6 +37,15 @@ namespace TalroVia.Tests
 
         public string Do(string command) => Screen = Phone.Do(command);
 
+        /// <summary>What the server logs from now on: a line per request, with its query.</summary>
+        public Func<string> ServerLog()
+        {
+            var log = new StringWriter();
+            Console.SetOut(log);
+            var synced = Console.Out;   // writes lock it; so does reading
+            return () => { lock (synced) return log.ToString(); };
+        }
+
         /// <summary>The number of the first tappable line of the screen that holds text.</summary>
         public int N(string text)
         {

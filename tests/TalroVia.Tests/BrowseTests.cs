@@ -148,5 +148,41 @@ namespace TalroVia.Tests
             Assert.Contains("送到时已经蔫了", s);
             Assert.Contains("[ShopView]", run.Tap("店铺"));
         }
+
+        [Fact]
+        public void A_comment_list_the_server_fails_is_fetched_once_more_and_not_without_end()
+        {
+            using var run = new AppRun();
+            run.Login();
+            run.Tap("首页");
+            StoreHome(run);
+            run.Store.Comments.Add(null);   // the server's comment query now fails (and logs no line)
+            run.Tap("新鲜菜心");
+            var log = run.ServerLog();
+            run.Tap("评论");
+            run.Phone.Settle(2000);
+            // each failure fetches a temporary token; once the reload with it has failed too, no more come
+            var calls = Regex.Matches(log(), "/token ").Count;
+            run.Phone.Settle(2000, 4000);
+            Assert.Equal(calls, Regex.Matches(log(), "/token ").Count);
+        }
+
+        [Fact]
+        public void A_group_sale_countdown_stops_when_its_goods_page_is_left()
+        {
+            using var run = new AppRun();
+            StoreHome(run);
+            run.Tap("团购专区");
+            Until(run, "团购土鸡");
+            run.Tap("团购土鸡");
+            var info = (TalroVia.ViewModels.GoodsInfoViewModel)((TalroVia.ViewModels.GoodsViewModel)run.Phone.TopPage.BindingContext).SubVMs[0];
+            run.Phone.Settle(1500, 1500);   // the countdown ticks each second
+            Assert.StartsWith("还剩:", info.ShowGroupStopDate);
+            run.Do("back");
+            run.Phone.Settle(1500, 1500);
+            var shown = info.ShowGroupStopDate;
+            run.Phone.Settle(2500, 2500);
+            Assert.Equal(shown, info.ShowGroupStopDate);
+        }
     }
 }

@@ -199,6 +199,8 @@ namespace TalroVia.Tests
                 Assert.Contains("请输入快递单号并选择快递公司！", run.Screen);
                 Assert.DoesNotContain("确认发货", run.Screen);
                 Assert.Contains("[ZXingScannerPage]", run.Tap("button 扫一扫"));
+                Assert.Contains("[ExpressView]", run.Do("back"));   // backing out of the camera shows the popup again
+                Assert.Contains("[ZXingScannerPage]", run.Tap("button 扫一扫"));
                 run.Do("scan " + png);
                 Assert.Contains("SF2000000001", Until(run, "● 顺丰速运"));
                 run.Tap("确认发货");

@@ -178,6 +178,22 @@ namespace TalroVia.Tests
         }
 
         [Fact]
+        public void A_delivery_that_is_not_same_city_is_confirmed_without_a_carrier()
+        {
+            using var run = new AppRun();
+            var r = Parcel(run.Store, OrderStatus.Paied | OrderStatus.Geted | OrderStatus.Picked, UserOf(run.Store, Courier));
+            r.Order.ExpressDesc = "普通快递";
+            OpenCourierOrders(run, Courier);
+            Until(run, r.Order.OrderNO);
+            run.Tap(r.Order.OrderNO);
+            run.Tap("确认送达");
+            run.Type("请输入收货密码", "135790");
+            run.Tap("确认送达");
+            Assert.Equal("操作成功: 已确认送达，请继续努力！", LastToast);
+            Assert.True(r.Order.Status.HasFlag(OrderStatus.Deliveried));
+        }
+
+        [Fact]
         public void The_courier_adds_the_receivers_details_to_a_picked_parcel()
         {
             using var run = new AppRun();
@@ -191,6 +207,10 @@ namespace TalroVia.Tests
             Assert.Contains("请输入电话！", run.Screen);
             run.Type("收货人电话", "13600000000");
             run.Type("收货地址", "人民路3号");
+            r.Courier = UserOf(run.Store, "13900000000");   // taken over meanwhile: the server refuses, and says so on the popup
+            Assert.Contains("无权操作此订单", run.Tap("确认取货"));
+            Assert.Empty(r.Order.Expresses);
+            r.Courier = UserOf(run.Store, Courier);
             run.Tap("确认取货");
             var e = Assert.Single(r.Order.Expresses);
             Assert.Equal(("王五", "13600000000", "人民路3号"), (e.ShipperName, e.ShipperCode, e.LogisticCode));

@@ -51,7 +51,7 @@ namespace TalroVia.Services
                 subject = title,
                 out_trade_no = out_trade_no,
                 timeout_express = "120m",
-                total_amount = amount.ToString()
+                total_amount = amount.ToString(System.Globalization.CultureInfo.InvariantCulture)
             };
 
 
@@ -66,7 +66,7 @@ namespace TalroVia.Services
         }
         public async System.Threading.Tasks.Task<string> PostUrl(string orderInfo, string orderInfoEncoded)
         {
-            var client = new System.Net.Http.HttpClient();
+            using var client = new System.Net.Http.HttpClient();
             // Signing happens server side, so the private key never ships in the app; the content
             // is URL-encoded only when a subclass overrides Encode.
             var uri = new Uri(App.CurApp.baseUrl + "/AliPayNotify/SignString?content=" + Encode(orderInfo));

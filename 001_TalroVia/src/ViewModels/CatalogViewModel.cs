@@ -98,7 +98,7 @@ namespace TalroVia.ViewModels
 		public CatalogViewModel()
 		{
             // The delayed start keeps loading off the constructor; the continuation returns a Task
-            // that nobody awaits, so a failure in LoadCats is not observed here.
+            // that nobody awaits, so LoadCats shows its own failure.
             Task.Delay(300).ContinueWith(async t => await LoadCats());
 		}
 
@@ -110,16 +110,23 @@ namespace TalroVia.ViewModels
 		async Task LoadCats(int level = 3, string channel = "all")
 		{
             IsBusy = true;
-            // The tree is fetched only once; a later call reuses it, and a channel filter then
-            // narrows the already filtered list further.
-            if (Catalogs == null) Catalogs = await App.CurApp.GetCatalogsTree(level);
-            if (channel != "all")
+            try
             {
-                // Keeps only the top-level node whose ID equals the channel, so the result has at
-                // most one root, or none if no ID matches.
-                Catalogs = Catalogs.Where(o => o.ID == channel);
+                // The tree is fetched only once; a later call reuses it, and a channel filter then
+                // narrows the already filtered list further.
+                if (Catalogs == null) Catalogs = await App.CurApp.GetCatalogsTree(level);
+                if (channel != "all")
+                {
+                    // Keeps only the top-level node whose ID equals the channel, so the result has at
+                    // most one root, or none if no ID matches.
+                    Catalogs = Catalogs.Where(o => o.ID == channel);
+                }
+                NotifyOfPropertyChange(() => Catalogs);
             }
-            NotifyOfPropertyChange(() => Catalogs);
+            catch (Exception ex)
+            {
+                UIHelper.ShowToast(ex.GetAllMsg(), "出错啦:)", Plugin.Toasts.ToastNotificationType.Error);
+            }
             IsBusy = false;
 		}
 

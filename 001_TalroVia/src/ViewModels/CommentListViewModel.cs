@@ -75,14 +75,15 @@ namespace TalroVia.ViewModels
                 }
             }
             // Any error is treated as an expired token: it is dropped, a temporary token is
-            // fetched, and the list is reloaded. An error that persists keeps triggering reloads.
+            // fetched, and the list is reloaded once; an error without a login token is returned.
             if (!string.IsNullOrEmpty(result.Item1))
             {
+                var hadToken = !string.IsNullOrEmpty(App.CurApp.Token);
                 PropertiesHelper.Remove(App.CurApp, "access_token");
                 App.CurApp.Token = null;
                 await App.CurApp.GetTempToken();
 
-                this.RefreshCmd.Execute(null);
+                if (hadToken) this.RefreshCmd.Execute(null);
             }
             return new Tuple<bool, IEnumerable<EcDto>>(string.IsNullOrEmpty(result.Item1), result.Item2);
 

@@ -186,9 +186,9 @@ namespace TalroVia.ViewModels
                     if (ConfirmType == 2)
                     {
                         url = "api/Senders/FinishGood";
-                        // SelExpress must be set before a delivery is confirmed, or this line
-                        // throws. The exception is caught below and shown as the error.
-                        order.Name = SelExpress.ShipperCode;
+                        // The chosen carrier goes with the delivery; without one (the picker shows
+                        // only for same-city delivery) none is sent.
+                        order.Name = SelExpress?.ShipperCode;
                     }
                     var result = await api.Do<string>(url, false, order);
 

@@ -368,7 +368,7 @@ namespace TalroVia.ViewModels
                             await GoodsVM.FirstLoad();
                         }
                     }
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
         }
 
         protected override Task OnUnselected()

@@ -45,6 +45,7 @@ namespace TalroVia.ViewModels
             GotoAppHomeCmd = new Command(async () =>
             {
                 SelectedVM = Datas.FirstOrDefault();
+                NotifyOfPropertyChange(() => SelectedVM);
                 Datas[1].IsSelected = false;
                 await Xamarin.Forms.Application.Current.MainPage.Navigation.PopToRootAsync();
             });

@@ -66,9 +66,9 @@ namespace TalroVia.ViewModels
                     }
                     else
                     {
-                        // Both passwords are URI-escaped because they travel in the query string.
+                        // Both passwords travel in the request body, not in the URL that logs record.
                         // A null new password is sent as empty text.
-                        var data = await new ApiBase(App.CurApp.baseUrl,App.CurApp.Token).Do<string>(string.Format("api/Account/ChangeMyPwd?oldPwd={0}&newPwd={1}",Uri.EscapeDataString(this.OldPwd),Uri.EscapeDataString(this.Pwd ?? "")), false);
+                        var data = await new ApiBase(App.CurApp.baseUrl,App.CurApp.Token).Do<string>("api/Account/ChangeMyPwd", false, new { oldPwd = this.OldPwd, newPwd = this.Pwd ?? "" });
                         var tok = data;
                         // An empty Item1 means success. Any other value is the server's error
                         // message.

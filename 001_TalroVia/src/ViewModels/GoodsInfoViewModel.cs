@@ -187,6 +187,11 @@ namespace TalroVia.ViewModels
             }
         }
 
+        /// <summary>
+        /// Set when the goods page closes; the countdown stops at its next tick.
+        /// </summary>
+        public bool Closed { get; set; }
+
         public bool IsSelected { get; set; }
         public ICommand SelectedCommand { get; set; }
         public ICommand UnSelectedCommand { get; set; }
@@ -195,23 +200,23 @@ namespace TalroVia.ViewModels
         {
             Model = modelX;
             // Returning false ends the timer for good, so it stops on the first tick where
-            // IsGroupSales is false. For example, 1 day, 2 h, 3 min and 4 s left shows
-            // "还剩:1天2时3分4秒".
+            // IsGroupSales is false, the page is closed or the stop date is reached (showing 0).
+            // For example, 1 day, 2 h, 3 min and 4 s left shows "还剩:1天2时3分4秒".
             Device.StartTimer(new TimeSpan(0, 0, 1), () =>
             {
-                if (Model.IsGroupSales)
+                if (Model.IsGroupSales && !Closed)
                 {
                     var now = DateTime.Now;
-                    var time = Model.GroupStopDate - now;
+                    var time = Model.GroupStopDate > now ? Model.GroupStopDate - now : TimeSpan.Zero;
                     ShowGroupStopDate = string.Format("还剩:{0}天{1}时{2}分{3}秒", time.Days, time.Hours, time.Minutes, time.Seconds);
                     NotifyOfPropertyChange(() => ShowGroupStopDate);
-                    return true;
+                    return time > TimeSpan.Zero;
                 }
                 return false;
             });
             ShareViewCmd = new Command(() =>
             {
-                var img = Imgs.FirstOrDefault().Key;
+                var img = Imgs?.FirstOrDefault().Key;
                 PopupHelper.PopupAsync(new GoodsShareViewModel(modelX, img), null, true);
             });
         }

@@ -65,14 +65,15 @@ namespace TalroVia.ViewModels
 
             Tuple<string, IEnumerable<EcDto>> tok = ret;
             // A non-empty first item means the login expired. The stored access_token and Token
-            // are cleared, a temp token is fetched, and a full refresh runs. The false flag
-            // returned below marks this page as failed.
+            // are cleared, a temp token is fetched, and a full refresh runs once (not when no login
+            // token was sent). The false flag returned below marks this page as failed.
             if (!string.IsNullOrEmpty(tok.Item1))
             {
+                var hadToken = !string.IsNullOrEmpty(App.CurApp.Token);
                 PropertiesHelper.Remove(App.CurApp, "access_token");
                 App.CurApp.Token = null;
                 await App.CurApp.GetTempToken();
-                RefreshCmd.Execute(null);
+                if (hadToken) RefreshCmd.Execute(null);
             }
 
             var datas = new List<EcDtoItems>();

@@ -126,7 +126,7 @@ namespace TalroVia.ViewModels
             shop.Id += "shop";
             shop.IsShop = true;
             shop.Price = shop.Price0;
-            shop.Qty = (int)shop.FreePost - (int)goods.Price * Count;
+            shop.Qty = (int)shop.FreePost - (int)(goods.Price * Count);
             // A negative FreePost means the shop never posts for free.
             if (shop.FreePost >= 0 && shop.Qty <= 0)
             {
@@ -149,6 +149,8 @@ namespace TalroVia.ViewModels
         protected override void OnDeactivate(bool close)
         {
             DependencyService.Get<IDataCollect>().OnPageEnd("GoodsView");
+            if (close && SubVMs?[0] is GoodsInfoViewModel info)
+                info.Closed = true;
             base.OnDeactivate(close);
         }
     }

@@ -154,7 +154,7 @@ namespace TalroVia.ViewModels
                 var tu = await new LbsApiBase(App.CurApp.baseUrl, App.CurApp.Token).Do<string>($"api/Account/RemoveAddressItem?index={index}", true);
                 // Success is read from the response body ending in "true", ignoring case. Any
                 // other reply shows the failure toast and leaves the list unchanged.
-                if (tu.Item2.ToLower().EndsWith("true"))
+                if (tu.Item2?.ToLower().EndsWith("true") == true)
                 {
                     DependencyService.Get<IToast>().Show($"操作成功");
                     RefreshCmd.Execute(null);

@@ -78,7 +78,7 @@ namespace TalroVia.ViewModels
 			var valuet= await api.Do<System.Collections.Generic.IEnumerable<string>>("api/Account/GetMyValues", true);
 			// An empty first item means the call succeeded; otherwise name and total keep their
 			// previous values.
-			if(string.IsNullOrEmpty(valuet.Item1)&&valuet.Item2.Count()>=2){
+			if(string.IsNullOrEmpty(valuet.Item1)&&valuet.Item2.Count()>=4){
 				var vs=valuet.Item2.ToList();
 				App.CurApp.MyName=vs[0];
 				Total=Double.Parse(vs[3]);

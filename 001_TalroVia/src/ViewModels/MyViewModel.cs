@@ -196,6 +196,7 @@ namespace TalroVia.ViewModels
                 }
             });
             SellerOrderCmd = new Command(async () => await ns.NavigateToViewModelAsync<SellerOrderListViewModel>());
+            MyFarmsCmd = new Command(async () => await ns.NavigateToViewModelAsync<MyLandsViewModel>());
             EditPwdCmd = new Command((o) => //用户修改密码
             {
                 DependencyService.Get<IDataCollect>().OnEvent("EditPSW");

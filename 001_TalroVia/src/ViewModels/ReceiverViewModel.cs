@@ -61,7 +61,7 @@ namespace TalroVia.ViewModels
         /// <summary>
         /// Validates the name, phone and address, then registers tracking for a shop order when
         /// OrderType is 1 and for a sent parcel otherwise. The popup closes after the request
-        /// whether it succeeds or throws.
+        /// succeeds or throws; the server's error stays on it.
         /// </summary>
         public ReceiverViewModel()
         {
@@ -109,7 +109,7 @@ namespace TalroVia.ViewModels
                         // this throws and only the error toast is shown.
                         model.OrderCode = ShopOrder.Id;
                         //下单
-                        await api.Do<String>("api/OrderEc/AddExpress", false, model);
+                        errStr = (await api.Do<String>("api/OrderEc/AddExpress", false, model)).Item1;
                     }
                     else
                     {
@@ -122,6 +122,7 @@ namespace TalroVia.ViewModels
 
                         //下单
                         var result = await api.Do<String>("api/Senders/AddExpress", false, model);
+                        errStr = result.Item1;
                         // An empty Item1 means no error, and only then are listeners told to
                         // refresh this parcel. Shop orders send no message.
                         if (string.IsNullOrEmpty(result.Item1))
@@ -133,7 +134,13 @@ namespace TalroVia.ViewModels
                         }
                     }
 
-                    // Closes the popup even when the send request returned an error.
+                    // A server error stays on the popup, as the missing fields do; else it closes.
+                    if (IsErr)
+                    {
+                        NotifyOfPropertyChange(() => errStr);
+                        NotifyOfPropertyChange(() => IsErr);
+                        return;
+                    }
                     GoCancelCmd.Execute(null);
                 }
                 catch (Exception)
@@ -143,8 +150,7 @@ namespace TalroVia.ViewModels
                 }
             });
 
-            // The handler is added in the constructor and never removed. Every transient instance
-            // therefore stays subscribed to the app-wide event.
+            // The handler is added in the constructor and removed when the popup closes.
             App.CurApp.GoGpsOk += CurApp_GoGpsOk;
 
             App.CurApp.OpenLocation();
@@ -170,7 +176,8 @@ namespace TalroVia.ViewModels
         protected override void OnDeactivate(bool close)
         {
             DependencyService.Get<Services.IDataCollect>().OnPageEnd("ReceiverView");
-
+            if (close)
+                App.CurApp.GoGpsOk -= CurApp_GoGpsOk;
             base.OnDeactivate(close);
         }
     }

@@ -32,7 +32,7 @@ namespace TalroVia.ViewModels
         public bool CheckFlag
         {
             get { return _CheckFlag; }
-            set { _CheckFlag = true; NotifyOfPropertyChange(() => CheckFlag); }
+            set { _CheckFlag = value; NotifyOfPropertyChange(() => CheckFlag); }
         }
 
         public override string Title => "预订房间";
@@ -102,7 +102,7 @@ namespace TalroVia.ViewModels
             {
                 var api = new ApiBase(App.CurApp.baseUrl, App.CurApp.Token);
                 var tMsg = await api.Do<IEnumerable<string>>($"api/Account/GetMyValues", true);
-                if (String.IsNullOrEmpty(tMsg.Item1) && tMsg.Item2.Count() >= 5)
+                if (String.IsNullOrEmpty(tMsg.Item1) && tMsg.Item2.Count() >= 17)
                 {
                     var objs = tMsg.Item2.ToList();
                     PlatScore = int.Parse(objs[2]);
@@ -499,7 +499,7 @@ namespace TalroVia.ViewModels
         async void GoNextStep()
         {
             var tMsg = await api.Do<IEnumerable<string>>($"api/Account/GetMyValues", true);
-            if (String.IsNullOrEmpty(tMsg.Item1) && tMsg.Item2.Count() >= 5)
+            if (String.IsNullOrEmpty(tMsg.Item1) && tMsg.Item2.Count() >= 17)
             {
                 var objs = tMsg.Item2.ToList();
                 PlatScore = int.Parse(objs[2]);
@@ -688,7 +688,7 @@ namespace TalroVia.ViewModels
             Task.Run(async () =>
             {
                 var tMsg = await api.Do<IEnumerable<string>>($"api/Account/GetMyValues", true);
-                if (String.IsNullOrEmpty(tMsg.Item1) && tMsg.Item2.Count() >= 5)
+                if (String.IsNullOrEmpty(tMsg.Item1) && tMsg.Item2.Count() >= 17)
                 {
                     var objs = tMsg.Item2.ToList();
                     PlatScore = int.Parse(objs[2]);
@@ -703,6 +703,7 @@ namespace TalroVia.ViewModels
         protected override void OnDeactivate(bool close)
         {
             MessagingCenter.Unsubscribe<ChoiceRegionViewModel, ChoicedRegion>(this, ChoiceRegionViewModel.AllRegSel_MESSAGE_KEY);
+            MessagingCenter.Unsubscribe<PleaseSendViewModel, string>(this, PleaseSendViewModel.Refresh_ShareRate);
             DependencyService.Get<IDataCollect>().OnPageEnd("RentLandView");
             wp.GoMyId -= CreateMyId;
             base.OnDeactivate(close);

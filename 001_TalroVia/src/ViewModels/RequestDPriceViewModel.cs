@@ -263,7 +263,7 @@ namespace TalroVia.ViewModels
                 // Example: FPrice 2 × AddCount 3 + CPrice 1.5 × 4 + far 5 + custom 10 = 6 + 6 + 5
                 // + 10 = 27.
                 return AddCountPrice + AddWeightPrice + (ActionType == 1 ? FarAddPrice : SendOrder.FarAddPrice) +
-                    (ActionType == 1 ? !string.IsNullOrEmpty(CusDPrice) ? int.Parse(CusDPrice) : 0 : SendOrder.CusDPrice);
+                    (ActionType == 1 ? int.TryParse(CusDPrice, out var cus) ? cus : 0 : SendOrder.CusDPrice);
             }
         }
 
@@ -318,7 +318,7 @@ namespace TalroVia.ViewModels
             errStr = "";
             // A positive custom charge needs a reason before the request can be sent; this check
             // runs before the total check.
-            if (!string.IsNullOrEmpty(CusDPrice) && int.Parse(CusDPrice) > 0 && string.IsNullOrEmpty(CusDPriceDesc))
+            if (int.TryParse(CusDPrice, out var cus) && cus > 0 && string.IsNullOrEmpty(CusDPriceDesc))
             {
                 errStr = "请输入自定义加价理由！";
             }
@@ -338,9 +338,9 @@ namespace TalroVia.ViewModels
                     SendOrder.Weight = AddWeight;
                     SendOrder.FarAddPrice = FarAddPrice;
                     SendOrder.CusDPriceDesc = CusDPriceDesc;
-                    // An empty custom field keeps the custom charge already on the order instead
-                    // of clearing it.
-                    if (!string.IsNullOrEmpty(CusDPrice)) SendOrder.CusDPrice = int.Parse(CusDPrice);
+                    // An empty (or not whole-number) custom field keeps the custom charge already
+                    // on the order instead of clearing it.
+                    if (int.TryParse(CusDPrice, out cus)) SendOrder.CusDPrice = cus;
 
                     var rData = await api.Do<string>("api/Senders/RequestDPrice", false, SendOrder);
                     if (string.IsNullOrEmpty(rData.Item1))

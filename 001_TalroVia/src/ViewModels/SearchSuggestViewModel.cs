@@ -86,11 +86,11 @@ namespace TalroVia.ViewModels
             if (!string.IsNullOrEmpty(SearchKeyWords))
             {
                 // The reload waits half a second after activation and then runs on the
-                // continuation's thread, not on the activating call.
+                // activating call's thread, which also awaits it.
                 await Task.Delay(500).ContinueWith(async t =>
                 {
                     await LoadData(true);
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
             }
         }
 
@@ -112,19 +112,21 @@ namespace TalroVia.ViewModels
             {
                 Page = page
             };
-            // The keywords are inserted into the query string as they are, without encoding;
-            // results are ordered by SaleAll, descending.
+            // The keywords are URI-escaped into the query string; results are ordered by SaleAll,
+            // descending.
             resUrl = string.Format("api/sku/Search?page={0}&tag=1&keyStr={1}&sort=SaleAll&isDescending=true",
-                page, SearchKeyWords);
+                page, Uri.EscapeDataString(SearchKeyWords ?? ""));
             var tok = await client.Do<System.Collections.Generic.IEnumerable<EcDto>>(resUrl);
             // A non-empty Item1 is taken to mean the token was rejected: the stored token is
-            // dropped, a temporary one is fetched, and the list is refreshed again.
+            // dropped, a temporary one is fetched, and the list is refreshed again once; an error
+            // without a login token is returned.
             if (!string.IsNullOrEmpty(tok.Item1)) //---token 不正確
             {
+                var hadToken = !string.IsNullOrEmpty(App.CurApp.Token);
                 PropertiesHelper.Remove(App.CurApp, "access_token");
                 App.CurApp.Token = null;
                 await App.CurApp.GetTempToken();
-                RefreshCmd.Execute(null);
+                if (hadToken) RefreshCmd.Execute(null);
             }
 
             return new Tuple<bool, System.Collections.Generic.IEnumerable<EcDto>>(string.IsNullOrEmpty(tok.Item1), tok.Item2);

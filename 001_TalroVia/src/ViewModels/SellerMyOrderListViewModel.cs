@@ -132,8 +132,8 @@ namespace TalroVia.ViewModels
             };
 
             // The filter values come from Model and may be null, in which case they go into the
-            // query as empty values.
-            resUrl = $"api/OrderEc/GetList?page={page}&tag=1&role={this.Role}&step1={this.Step1}&step2={this.Step2}&type={this.Model?.Model.Type}&sub={this.Model?.Model.Sub}&pId={this.Model?.Model.PId}&groupId={this.Model?.Model.Code}&keyStr={this.Model?.Model.Name}";
+            // query as empty values; the text ones are URI-escaped.
+            resUrl = $"api/OrderEc/GetList?page={page}&tag=1&role={this.Role}&step1={this.Step1}&step2={this.Step2}&type={this.Model?.Model.Type}&sub={this.Model?.Model.Sub}&pId={Uri.EscapeDataString(this.Model?.Model.PId ?? "")}&groupId={Uri.EscapeDataString(this.Model?.Model.Code ?? "")}&keyStr={Uri.EscapeDataString(this.Model?.Model.Name ?? "")}";
 
             var res = await cl.Do<IEnumerable<EcDto>>(resUrl);
             // On error the previous Datas2 contents are kept and returned with a false flag.

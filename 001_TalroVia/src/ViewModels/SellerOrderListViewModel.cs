@@ -95,6 +95,12 @@ namespace TalroVia.ViewModels
         protected override void OnDeactivate(bool close)
         {
             DependencyService.Get<IDataCollect>().OnPageEnd(nameof(SellerOrderListView));
+            // A closed list no longer answers the refresh messages; a new one subscribes again.
+            if (close)
+            {
+                MessagingCenter.Unsubscribe<SellerMyOrderListViewModel, string>(this, "RefreshCmdAllEcOrderList");
+                MessagingCenter.Unsubscribe<ExpressViewModel, string>(this, ExpressViewModel.Refresh_MESSAGE_KEY);
+            }
             base.OnDeactivate(close);
         }
 

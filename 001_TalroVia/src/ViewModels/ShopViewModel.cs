@@ -89,16 +89,18 @@ namespace TalroVia.ViewModels
             }
             NotifyOfPropertyChange(() => ShopName);
             // Missing Model fields turn into empty query values. The keyStr and groupId values are
-            // not encoded, and tag appears twice.
+            // URI-escaped, and tag appears twice.
             resUrl =
-                $"api/sku/GetList?page={page}&tag=1&type={Model?.Type}&sub={Model?.Sub}&pId={Model?.PId}&groupId={ShopName}&keyStr={Model?.Name}&tag=1&sort={unit}&isDescending={isAsc}&pageSize=30";
+                $"api/sku/GetList?page={page}&tag=1&type={Model?.Type}&sub={Model?.Sub}&pId={Model?.PId}&groupId={Uri.EscapeDataString(ShopName ?? "")}&keyStr={Uri.EscapeDataString(Model?.Name ?? "")}&tag=1&sort={unit}&isDescending={isAsc}&pageSize=30";
             var tok = await client.Do<IEnumerable<EcDto>>(resUrl);
             if (!string.IsNullOrEmpty(tok.Item1)) //---token 不正確
             {
+                // Reloaded once with the temporary token; an error without a login token is returned.
+                var hadToken = !string.IsNullOrEmpty(App.CurApp.Token);
                 PropertiesHelper.Remove(App.CurApp, "access_token");
                 App.CurApp.Token = null;
                 await App.CurApp.GetTempToken();
-                RefreshCmd.Execute(null);
+                if (hadToken) RefreshCmd.Execute(null);
             }
 
             return new Tuple<bool, IEnumerable<EcDto>>(string.IsNullOrEmpty(tok.Item1), tok.Item2);

@@ -57,11 +57,12 @@ namespace TalroVia.ViewModels
                             {
                                 var apiClient = new AppClient.LbsApiBase(App.CurApp.baseUrl, App.CurApp.Token);
 
-                                // The response is ignored; the item is added to MyCarts whatever
-                                // the result, so it won't be uploaded again.
+                                // Only an item the server took is added to MyCarts, so a failed
+                                // one is uploaded again next time.
                                 var response = await apiClient.Do<string>("api/Account/AddCartItem", false, i.Data);
 
-                                App.CurApp.MyCarts = (App.CurApp.MyCarts ?? Enumerable.Empty<EcDto>()).Concat(new[] { i.Data }).ToList();
+                                if (string.IsNullOrEmpty(response.Item1))
+                                    App.CurApp.MyCarts = (App.CurApp.MyCarts ?? Enumerable.Empty<EcDto>()).Concat(new[] { i.Data }).ToList();
                             }
                         }
                 }

@@ -57,12 +57,13 @@ namespace TalroVia.ViewModels
                             // already has this item.
                             if (App.CurApp.MyCarts == null || (App.CurApp.MyCarts != null && !App.CurApp.MyCarts.Contains(sku.Data)))
                             {
-                                await new LbsApiBase(App.CurApp.baseUrl, App.CurApp.Token).Do<string>(
+                                var added = await new LbsApiBase(App.CurApp.baseUrl, App.CurApp.Token).Do<string>(
                                         "api/Account/AddCartItem", false, sku.Data);
-                                // MyCarts is extended right after each add, so selecting the tab
-                                // again does not post the same item a second time. The result of
-                                // the add call is not checked.
-                                App.CurApp.MyCarts = (App.CurApp.MyCarts ?? Enumerable.Empty<EcDto>()).Concat(new[] { sku.Data }).ToList();
+                                // MyCarts is extended right after each add the server took, so
+                                // selecting the tab again does not post the same item a second
+                                // time, and a failed one is posted again.
+                                if (string.IsNullOrEmpty(added.Item1))
+                                    App.CurApp.MyCarts = (App.CurApp.MyCarts ?? Enumerable.Empty<EcDto>()).Concat(new[] { sku.Data }).ToList();
                             }
                         }
                     }

@@ -45,12 +45,12 @@ namespace TalroVia.ViewModels
             }
             try
             {
-                // Any failure of the install is swallowed, so IsBusy is always reset afterwards.
+                // A failure of the install is shown, and IsBusy is always reset afterwards.
                 await device.InstallApp(null, progressBar);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                UIHelper.ShowToast(ex.GetAllMsg(), "出错啦:)", Plugin.Toasts.ToastNotificationType.Error);
             }
 
             this.IsBusy = false;

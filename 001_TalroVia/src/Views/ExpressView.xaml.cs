@@ -53,8 +53,9 @@ namespace TalroVia.Views
                         this.IsVisible = true;
                     });
                 };
-                // The popup is hidden before pushing the camera page and shown again only after a
-                // scan result, so it stays off screen while scanning.
+                // The popup is hidden before pushing the camera page and shown again when that page
+                // goes, with or without a scan result, so it stays off screen while scanning.
+                scanPage.Disappearing += (s, a) => this.IsVisible = true;
                 this.IsVisible = false;
                 await this.Navigation.PushAsync(scanPage);
             }
