@@ -51,6 +51,30 @@ namespace TalroVia.Tests
             Assert.Empty(child.Subs);
         }
 
+        [Fact]
+        public void TreeTakesParentAndIdFromTheGivenGetters()
+        {
+            // Category codes: a code's parent is the code without its last two digits.
+            var items = new[] { new IntTreeItem { ID = 1, Name = "水果" }, new IntTreeItem { ID = 101, Name = "苹果" } };
+
+            var root = Assert.Single(items.ToInt(t => t.ID / 100, t => t.ID));
+
+            Assert.Equal("苹果", Assert.Single(root.Subs).Data.Name);
+        }
+
+        [Fact]
+        public void TreeNodesKeepTheirSelectionWhenReadAgain()
+        {
+            var items = new[] { new IntTreeItem { ID = 1, Name = "水果" }, new IntTreeItem { ID = 2, PID = 1, Name = "苹果" } };
+            var tree = items.ToInt(t => t.PID, t => t.ID);
+
+            tree.Single().IsSelected = true;
+            tree.Single().Subs.Single().IsSelected = true;
+
+            Assert.True(tree.Single().IsSelected);
+            Assert.True(tree.Single().Subs.Single().IsSelected);
+        }
+
         class BusyVM : BaseVM
         {
             public ICommand Cmd(Action<object> execute) => GetCmd(execute);
@@ -73,17 +97,23 @@ namespace TalroVia.Tests
             Assert.Contains("出错啦,请稍后重试: 库存不足", ToastNotificatorImplementation.Shown);
         }
 
-        [Fact]
-        public async Task NavigationSetsAPrivatePropertyBeforeActivating()
+        static async Task<MyFormsApp> StartNav(SimpleContainer container)
         {
             Forms.Init(null, null);
-            var container = new SimpleContainer();
             container.Instance(container);
             container.PerRequest<NavRootViewModel>();
             container.Singleton<NavDetailViewModel>();
             IoC.GetInstance = container.GetInstance;
             var app = new MyFormsApp(container);
             await app.ShowRootView<NavRootView>();
+            return app;
+        }
+
+        [Fact]
+        public async Task NavigationSetsAPrivatePropertyBeforeActivating()
+        {
+            var container = new SimpleContainer();
+            var app = await StartNav(container);
             var nav = (NavigationPage)app.MainPage;
             var root = (NavRootViewModel)nav.CurrentPage.BindingContext;
 
@@ -99,6 +129,17 @@ namespace TalroVia.Tests
 
             Assert.False(detail.IsActive);
             Assert.True(root.IsActive);
+        }
+
+        [Fact]
+        public async Task ANewRootViewHasNoOldPagesUnderIt()
+        {
+            var app = await StartNav(new SimpleContainer());
+            await ((NavRootViewModel)((NavigationPage)app.MainPage).CurrentPage.BindingContext).OpenDetail("苹果");
+
+            await app.ShowRootView<NavLoginView>();
+
+            Assert.IsType<NavLoginView>(Assert.Single(app.MainPage.Navigation.NavigationStack));
         }
     }
 }
@@ -134,4 +175,6 @@ namespace TalroVia.Tests.Views
     public class NavRootView : ContentPage { }
 
     public class NavDetailView : ContentPage { }
+
+    public class NavLoginView : ContentPage { }
 }

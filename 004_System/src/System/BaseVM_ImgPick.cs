@@ -148,9 +148,8 @@ namespace System
             {
                 await CrossMedia.Current.Initialize();
 
-                // The gallery path also requires a camera to be available, so a device without one
-                // gets the error toast here.
-                if (!(CrossMedia.Current.IsCameraAvailable) || !CrossMedia.Current.IsPickPhotoSupported)
+                // The gallery needs no camera, only photo picking support.
+                if (!CrossMedia.Current.IsPickPhotoSupported)
                 {
                     UIHelper.ShowToast("存储卡没有准备好或相册不支持", "获取照片失败", ToastNotificationType.Error);
                     IsBusy = false;

@@ -32,8 +32,9 @@ namespace System
 		}
 
 		/// <summary>
-		/// Compares by Id when it is non-empty, else by Title; GetHashCode uses only Id, so two
-		/// items without Id but with equal Title get the same hash from the empty string.
+		/// Compares by Id when it is non-empty, else by Title among items without Id; GetHashCode
+		/// uses only Id, so two items without Id but with equal Title get the same hash from the
+		/// empty string.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
@@ -46,7 +47,7 @@ namespace System
 				}
 				else
 				{
-					var same = (this.Title == (obj as MvvmKeyItem).Title);
+					var same = (this.Title == (obj as MvvmKeyItem).Title && string.IsNullOrEmpty((obj as MvvmKeyItem).Id));
 					return same;
 				}
 			}

@@ -32,8 +32,8 @@ namespace System
                 expPid = expPIdNull;
             }
 
-            // Deferred query: each enumeration rebuilds the nodes, so selection state set on one
-            // pass is lost on the next.
+            // Built once into a list, so every enumeration sees the same nodes and their selection
+            // state.
             return datas.Where(expPid).Select(d =>
             {
                 var tmp = new TTreeNode();
@@ -45,7 +45,7 @@ namespace System
                 // Parent is the first item whose id equals pid, or default when none matches.
                 tmp.Parent = datas.FirstOrDefault(filterExpId);
                 return tmp;
-            });
+            }).ToList();
         }
 
         public static IEnumerable<IntTreeNode> ToInt(this IEnumerable<IntTreeItem> datas
@@ -53,8 +53,7 @@ namespace System
             , Func<IntTreeItem, int> idGetter
             , int pid = default(int))
         {
-            // The getter arguments are ignored; PID and ID are always read from the item.
-            return datas.BuildTree<IntTreeItem, IntTreeNode, int>(t => t.PID, t => t.ID, pid);
+            return datas.BuildTree<IntTreeItem, IntTreeNode, int>(parentIDGetter, idGetter, pid);
         }
     }
 }

@@ -108,13 +108,14 @@ namespace XForms.Core
                     await NavSv.NavigateToViewAsync<T>();
                     
                     var nav = MainPage.Navigation;
-                    // The first entry is the bottom of the stack, so after navigating it is the
-                    // old page under the new one.
-                    var last_page = nav.NavigationStack.FirstOrDefault<Page>();
-                    // A bottom page already of type T is kept.
-                    if (last_page!=null&&!(last_page is T))
+                    // Every entry but the last is an old page under the new one.
+                    foreach (var last_page in nav.NavigationStack.Take(nav.NavigationStack.Count - 1).ToList())
                     {
-                        nav.RemovePage(last_page);
+                        // An old page already of type T is kept.
+                        if (last_page!=null&&!(last_page is T))
+                        {
+                            nav.RemovePage(last_page);
+                        }
                     }
                 }
 
