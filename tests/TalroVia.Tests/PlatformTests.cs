@@ -268,6 +268,27 @@ namespace TalroVia.Tests
         }
 
         [Fact]
+        public void A_download_without_a_length_is_read_whole_and_a_failed_one_throws()
+        {
+            using var run = new AppRun();
+            var url = run.Server.BaseUrl + "/api/Account/GetAdsInfo";   // a reply sent in chunks, with no Content-Length
+            var length = new HttpClient().GetByteArrayAsync(url).Result.Length;
+            Assert.Equal(length, System.Threading.Tasks.Task.Run(() => DownloadHelper.CreateDownloadTask(url)).Result);
+            Assert.Throws<System.Net.WebException>(() => System.Threading.Tasks.Task.Run(
+                () => DownloadHelper.CreateDownloadTask(run.Server.BaseUrl + "/download/none.apk")).GetAwaiter().GetResult());
+        }
+
+        [Fact]
+        public void A_failed_WeChat_prepay_gives_no_id_rather_than_the_last_order_s()
+        {
+            using var run = new AppRun();
+            var wx = DependencyService.Get<IWXPay>();
+            Assert.StartsWith("wx", System.Threading.Tasks.Task.Run(() => wx.Pay(null, "订单1", "100")).Result);
+            Environment.SetEnvironmentVariable("TALROVIA_WXPAYURL", run.Server.BaseUrl + "/offline");
+            Assert.Equal("", System.Threading.Tasks.Task.Run(() => wx.Pay(null, "订单2", "100")).Result);
+        }
+
+        [Fact]
         public void Resuming_with_a_WeChat_order_posts_the_signed_order_query_which_fails_fast_offline()
         {
             using var run = new AppRun();

@@ -124,6 +124,17 @@ namespace TalroVia.Tests
         }
 
         [Fact]
+        public void A_failed_update_download_opens_no_installer_and_leaves_the_popup_open()
+        {
+            using var run = new AppRun();
+            System.Environment.SetEnvironmentVariable("TALROVIA_APKURL", run.Server.BaseUrl + "/download/none.apk");
+            Login(run);
+            Assert.DoesNotContain("opened:", run.Tap("检查更新"));
+            run.Phone.Settle(500);
+            Assert.Single(PopupNavigation.PopupStack);
+        }
+
+        [Fact]
         public void The_faq_and_agreement_pages_open_on_their_addresses()
         {
             using var run = new AppRun();

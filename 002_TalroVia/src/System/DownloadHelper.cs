@@ -30,7 +30,7 @@ namespace System
         /// <summary>
         /// Any existing file at savefilePath is deleted first, so an earlier download is never
         /// mixed into the new one. The client is disposed on every path, so pass a fresh one per
-        /// call. A failed download does not throw to the caller.
+        /// call. A failed download throws to the caller.
         /// </summary>
         public async static Task DownloadFileTask(WebClient webClient, string savefilePath, string url = "http://galvador.cn/download/app.apk")
         {
@@ -43,6 +43,7 @@ namespace System
             catch (Exception ex)
             {
                 var errMsg = ex.Message;
+                throw;
             }
             finally
             {
@@ -53,8 +54,8 @@ namespace System
 
         /// <summary>
         /// Streams the body in BufferSize chunks and returns the number of bytes read. A missing
-        /// Content-Length makes int.Parse throw before any read, so the result is 0. A failure part
-        /// way returns the count reached so far. The client is disposed on every path.
+        /// Content-Length leaves the total at 0. A failure part way throws to the caller. The
+        /// client is disposed on every path.
         /// </summary>
         public async static Task<int> CreateDownloadTask(string urlToDownload, IProgress<DownloadBytesProgress> progessReporter = null)
         {
@@ -66,7 +67,7 @@ namespace System
                 using (var stream = await client.OpenReadTaskAsync(urlToDownload))
                 {
                     var buffer = new byte[BufferSize];
-                    totalBytes = int.Parse(client.ResponseHeaders[HttpResponseHeader.ContentLength]);
+                    int.TryParse(client.ResponseHeaders[HttpResponseHeader.ContentLength], out totalBytes);
 
                     while (true)
                     {
@@ -94,6 +95,7 @@ namespace System
             catch (Exception ex)
             {
                 var errMsg = ex.Message;
+                throw;
             }
             finally
             {

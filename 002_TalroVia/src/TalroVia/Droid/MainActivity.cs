@@ -186,7 +186,7 @@ namespace TalroVia.Droid
             dict.Add("sign", CreateSign(dict));
             // Each entry becomes an element named after its key, for example <appid>…</appid>.
             IEnumerable<string> strarr = dict.Select(d => string.Format("<{0}>{1}</{0}>", d.Key, d.Value));
-            return "<xml>" + string.Join(",", strarr.ToArray()) + "</xml>";
+            return "<xml>" + string.Join("", strarr.ToArray()) + "</xml>";
         }
 
         /// <summary>

@@ -12,8 +12,8 @@ namespace TalroVia.Services
         /// </summary>
         public byte[] ResizeImage(byte[] imageData, float width, float height)
         {
-            var resizedBitmap = Android.Graphics.Bitmap.CreateScaledBitmap(Android.Graphics.BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length), (int)width, (int)height, false);
-
+            using (var bitmap = Android.Graphics.BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length))
+            using (var resizedBitmap = Android.Graphics.Bitmap.CreateScaledBitmap(bitmap, (int)width, (int)height, false))
             using (MemoryStream ms = new MemoryStream())
             {
                 resizedBitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 100, ms);

@@ -45,8 +45,8 @@ namespace TalroVia.Droid.Services
         {
             // DecodeByteArray returns null for data it cannot decode, and in that case reading
             // Width throws.
-            Bitmap bmp = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
-            return new Size(bmp.Width, bmp.Height);
+            using (Bitmap bmp = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length))
+                return new Size(bmp.Width, bmp.Height);
         }
 
         /// <summary>
@@ -61,8 +61,8 @@ namespace TalroVia.Droid.Services
                 {
                     using (Stream webStream = new MemoryStream(client.DownloadData(ImgUrl)))
                     {
-                        Bitmap bmp = BitmapFactory.DecodeStream(webStream);
-                        return new Size(bmp.Width, bmp.Height);
+                        using (Bitmap bmp = BitmapFactory.DecodeStream(webStream))
+                            return new Size(bmp.Width, bmp.Height);
                     } //using  
                 } //try  
                 catch 

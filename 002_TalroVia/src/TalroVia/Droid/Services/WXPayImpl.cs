@@ -18,8 +18,7 @@ namespace TalroVia.Droid.Services
         public event Func<string> GoMyId;
 
         /// <summary>
-        /// Returns the prepay id, or the id from the previous call if this attempt failed, since
-        /// pid is not reset.
+        /// Returns the prepay id, or "" if this attempt failed, so no earlier order's id is reused.
         /// </summary>
         public async Task<string> Pay(BaseVM page, string title, string fee="1")
         {
@@ -42,6 +41,7 @@ namespace TalroVia.Droid.Services
                 catch (Exception ex)
                 {
                     ex.ToAllMsg();
+                    pid = "";
                 }
             }
             finally
