@@ -143,6 +143,14 @@ namespace TalroVia.Tests
             Assert.Contains("SF1234567890 物流信息 [H5_CmsView]", run.Tap("SF1234567890"));
         }
 
+        /// <summary>The courier opens the parcel from the courier's list.</summary>
+        static void OpenParcel(AppRun run, SendRec r)
+        {
+            OpenCourierOrders(run, Courier);
+            Until(run, r.Order.OrderNO);
+            run.Tap(r.Order.OrderNO);
+        }
+
         [Fact]
         public void A_courier_confirms_pickup_and_delivery_with_the_codes()
         {
@@ -183,9 +191,7 @@ namespace TalroVia.Tests
             using var run = new AppRun();
             var r = Parcel(run.Store, OrderStatus.Paied | OrderStatus.Geted | OrderStatus.Picked, UserOf(run.Store, Courier));
             r.Order.ExpressDesc = "普通快递";
-            OpenCourierOrders(run, Courier);
-            Until(run, r.Order.OrderNO);
-            run.Tap(r.Order.OrderNO);
+            OpenParcel(run, r);
             run.Tap("确认送达");
             run.Type("请输入收货密码", "135790");
             run.Tap("确认送达");
@@ -198,9 +204,7 @@ namespace TalroVia.Tests
         {
             using var run = new AppRun();
             var r = Parcel(run.Store, OrderStatus.Paied | OrderStatus.Geted | OrderStatus.Picked, UserOf(run.Store, Courier));
-            OpenCourierOrders(run, Courier);
-            Until(run, r.Order.OrderNO);
-            run.Tap(r.Order.OrderNO);
+            OpenParcel(run, r);
             run.Tap("收货人");
             run.Type("收货人姓名", "王五");
             run.Tap("确认取货");
