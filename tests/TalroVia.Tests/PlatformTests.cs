@@ -262,9 +262,13 @@ namespace TalroVia.Tests
             WalletTests.Login(run);
             using var watch = new HttpWatch();
             Assert.DoesNotContain("opened:", run.Tap("检查更新"));
-            lock (watch.Sent)
-                Assert.Contains(watch.Sent, s => s.uri.AbsolutePath == "/download/app.apk");
-            Assert.False(File.Exists(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath + "/app.apk"));
+            bool Downloaded() { lock (watch.Sent) return watch.Sent.Any(s => s.uri.AbsolutePath == "/download/app.apk"); }
+            var apk = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath + "/app.apk";
+            for (int i = 0; i < 50 && (!Downloaded() || File.Exists(apk)); i++)
+                run.Phone.Settle(100);   // the download, its check and the delete run on after the tap
+            Assert.True(Downloaded());
+            Assert.False(File.Exists(apk));
+            Assert.DoesNotContain("opened:", run.Phone.Screen());
         }
 
         [Fact]

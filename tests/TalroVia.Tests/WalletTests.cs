@@ -109,7 +109,8 @@ namespace TalroVia.Tests
                 MobclickAgent.Events.Clear();
             // The popup downloads the server's package, closes, and the installer opens on the file.
             var apk = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath + "/app.apk";
-            Assert.Contains("opened: android.intent.action.VIEW file://" + apk + " application/vnd.android.package-archive", run.Tap("检查更新"));
+            run.Tap("检查更新");
+            Assert.Contains("opened: android.intent.action.VIEW file://" + apk + " application/vnd.android.package-archive", Until(run, "opened:"));
             Assert.True(File.Exists(apk));
             lock (MobclickAgent.Events)
                 Assert.Contains("page-end UpgradeView", MobclickAgent.Events);
